@@ -1,0 +1,327 @@
+using System;
+using System.Collections;
+
+[Serializable]
+public class tutorialManager : UnityEngine.MonoBehaviour
+{
+
+	public UnityEngine.GUIText line1;
+	public UnityEngine.GUIText line2;
+
+	private bool fadeIn  =  false;
+	private bool fadeOut  =  false;
+	private bool canFade  =  true;
+
+	private bool connected = false;
+
+	/// <summary>
+	/// This is the same object that tutorialTrigger looks up by name. Once tutorialSet is 1 it is
+	/// deactivated, so triggers that find no active object do nothing.
+	/// </summary>
+	public virtual void  Start (){
+		StartCoroutine_Auto(CheckForControllers());
+		
+		int tutSet  =  UnityEngine.PlayerPrefs.GetInt("tutorialSet");
+		if (tutSet == 1){
+			gameObject.SetActive(false);
+		}
+	}
+	
+	public virtual IEnumerator CheckForControllers (){
+		// The joystick list is polled every 2 seconds, so hint wording can reflect a plug or
+		// unplug up to 2 seconds late.
+		while (true){
+			string[] controllers  =  UnityEngine.Input.GetJoystickNames();
+			if (controllers.Length > 0){
+				connected = true;
+			}else{
+				connected = false;
+			}
+			yield return new UnityEngine.WaitForSeconds(2);
+		}
+	}
+
+	public virtual void Update () {
+
+		if (fadeIn){
+			// The panel's own alpha rises at 1.5 per second, so reaching the 0.5 stop takes about
+			// a third of a second from zero.
+			float clr  =  (((gameObject).GetComponent<UnityEngine.GUITexture>() as UnityEngine.GUITexture).color.a + UnityEngine.Time.deltaTime * 1.5f);
+			UnityEngine.Color newColor  =  ((gameObject).GetComponent<UnityEngine.GUITexture>() as UnityEngine.GUITexture).color;
+			newColor.a = clr;
+			((gameObject).GetComponent<UnityEngine.GUITexture>() as UnityEngine.GUITexture).color = newColor;
+			
+			// The first text line fades at twice the panel's rate, 3 per second, so it reaches
+			// full opacity while the panel is still at about 0.5.
+			float clr2  =  (((line1).GetComponent<UnityEngine.GUIText>() as UnityEngine.GUIText).color.a + UnityEngine.Time.deltaTime * 3);
+			UnityEngine.Color newColor2  =  ((line1).GetComponent<UnityEngine.GUIText>() as UnityEngine.GUIText).color;
+			newColor2.a = clr2;
+			((line1).GetComponent<UnityEngine.GUIText>() as UnityEngine.GUIText).color = newColor2;
+			
+			// The second line copies the first line's alpha instead of stepping on its own, so
+			// both lines always fade together.
+			float newAlpha  =  ((line1).GetComponent<UnityEngine.GUIText>() as UnityEngine.GUIText).color.a;
+			UnityEngine.Color newColor3  =  ((line2).GetComponent<UnityEngine.GUIText>() as UnityEngine.GUIText).color;
+			newColor3.a = newAlpha;
+			((line2).GetComponent<UnityEngine.GUIText>() as UnityEngine.GUIText).color = newColor3;
+			
+			// Only the panel's alpha ends the fade-in. At 0.5 the text is already near 1, and
+			// setFadeOut then holds the hint for 5 seconds before fading.
+			if (((gameObject).GetComponent<UnityEngine.GUITexture>() as UnityEngine.GUITexture).color.a >= 0.5f){
+				fadeIn = false;
+				StartCoroutine_Auto(setFadeOut());
+			}
+		}
+		
+		if (fadeOut){
+			float clr  =  (((gameObject).GetComponent<UnityEngine.GUITexture>() as UnityEngine.GUITexture).color.a - UnityEngine.Time.deltaTime * 1.5f);
+			UnityEngine.Color newColor  =  ((gameObject).GetComponent<UnityEngine.GUITexture>() as UnityEngine.GUITexture).color;
+			newColor.a = clr;
+			((gameObject).GetComponent<UnityEngine.GUITexture>() as UnityEngine.GUITexture).color = newColor;
+			
+			float clr2  =  (((line1).GetComponent<UnityEngine.GUIText>() as UnityEngine.GUIText).color.a - UnityEngine.Time.deltaTime * 3);
+			UnityEngine.Color newColor2  =  ((line1).GetComponent<UnityEngine.GUIText>() as UnityEngine.GUIText).color;
+			newColor2.a = clr2;
+			((line1).GetComponent<UnityEngine.GUIText>() as UnityEngine.GUIText).color = newColor2;
+			
+			float newAlpha  =  ((line1).GetComponent<UnityEngine.GUIText>() as UnityEngine.GUIText).color.a;
+			UnityEngine.Color newColor3  =  ((line2).GetComponent<UnityEngine.GUIText>() as UnityEngine.GUIText).color;
+			newColor3.a = newAlpha;
+			((line2).GetComponent<UnityEngine.GUIText>() as UnityEngine.GUIText).color = newColor3;
+			
+			// The fade-out ends once the panel reaches zero. The text falls twice as fast, so it
+			// is already below zero by then. Clearing canFade here is what lets the next hint
+			// start.
+			if (((gameObject).GetComponent<UnityEngine.GUITexture>() as UnityEngine.GUITexture).color.a <= 0){
+				fadeOut = false;
+				canFade = true;
+			}
+		}
+	}
+	
+	/// <summary>
+	/// The x value of type picks the hint and must be a whole number from 1 to 14; zero does
+	/// nothing. The y value is a delay in seconds, where zero means show now. A request that
+	/// arrives while another hint is showing is dropped, not queued.
+	/// </summary>
+	public virtual IEnumerator setTutorial ( UnityEngine.Vector2 type  ){
+		if (canFade && type.x != 0){
+			if (type.y != 0){
+				yield return new UnityEngine.WaitForSeconds(type.y);
+			}
+			
+			// canFade is cleared only after the delay, so a second request arriving during that
+			// wait still passes the check above and can start alongside this one.
+			canFade = false;
+	
+			var usingSwipe  =  false;
+			var usingButton  =  false;
+			
+			// When buttonSet is 1 it wins over swipeSet. If neither condition holds, both flags
+			// stay false and hint 2 without a controller sets no text, so it fades in with the
+			// previous wording.
+			if (UnityEngine.PlayerPrefs.GetInt("swipeSet") == 0){
+				usingSwipe = true;
+				usingButton = false;
+			}
+			if (UnityEngine.PlayerPrefs.GetInt("buttonSet") == 1){
+				usingSwipe = false;
+				usingButton = true;
+			}
+	
+			// Hints that call prePrepTutorial chain into a follow-up 6 seconds later: 1 to 5 to 6,
+			// 7 to 8, 9 to 10, 13 to 14. That is after the current hint has fully faded, roughly
+			// 0.33 s in, 5 s held, then 0.33 s out.
+			if (type.x == 1){
+				prePrepTutorial(5);
+				if (connected){
+					(line1.GetComponent<UnityEngine.GUIText>() as UnityEngine.GUIText).text = "Press Y to open inventory";
+					(line2.GetComponent<UnityEngine.GUIText>() as UnityEngine.GUIText).text = "and manage items and powers.";
+				}else{
+					(line1.GetComponent<UnityEngine.GUIText>() as UnityEngine.GUIText).text = "Press stats in the top left";
+					(line2.GetComponent<UnityEngine.GUIText>() as UnityEngine.GUIText).text = "corner to open inventory.";
+				}
+			}
+	
+			if (type.x == 2){
+				if (connected){
+					(line1.GetComponent<UnityEngine.GUIText>() as UnityEngine.GUIText).text = "To attack, move toward an";
+					(line2.GetComponent<UnityEngine.GUIText>() as UnityEngine.GUIText).text = "enemy and press the X Button.";
+				}else{
+					if (usingSwipe){
+						(line1.GetComponent<UnityEngine.GUIText>() as UnityEngine.GUIText).text = "To attack, swipe left or";
+						(line2.GetComponent<UnityEngine.GUIText>() as UnityEngine.GUIText).text = "right in middle of screen.";
+					}
+					if (usingButton){
+						((UnityEngine.GameObject)(UnityEngine.GameObject.Find("GUI/skill-mobile"))).SendMessage("doFlash",UnityEngine.SendMessageOptions.DontRequireReceiver);
+						(line1.GetComponent<UnityEngine.GUIText>() as UnityEngine.GUIText).text = "To attack, move toward an";
+						(line2.GetComponent<UnityEngine.GUIText>() as UnityEngine.GUIText).text = "enemy and press S button.";
+					}
+				}
+			}
+	
+			if (type.x == 3){
+				if (connected){
+					(line1.GetComponent<UnityEngine.GUIText>() as UnityEngine.GUIText).text = "Press down on controller to";
+				}else{
+					(line1.GetComponent<UnityEngine.GUIText>() as UnityEngine.GUIText).text = "Tap middle of screen";
+				}
+				(line2.GetComponent<UnityEngine.GUIText>() as UnityEngine.GUIText).text = "eat food and replenish hunger.";
+			}
+	
+			if (type.x == 4){
+				if (connected){
+					(line1.GetComponent<UnityEngine.GUIText>() as UnityEngine.GUIText).text = "Press down on controller to";
+				 }else{
+					(line1.GetComponent<UnityEngine.GUIText>() as UnityEngine.GUIText).text = "Tap middle of screen";
+				}
+				(line2.GetComponent<UnityEngine.GUIText>() as UnityEngine.GUIText).text = "interact with others.";
+			}
+	
+			if (type.x == 5){
+				prePrepTutorial(6);
+				(line1.GetComponent<UnityEngine.GUIText>() as UnityEngine.GUIText).text = "Assign items and powers to 1-6";
+				(line2.GetComponent<UnityEngine.GUIText>() as UnityEngine.GUIText).text = "slots in inventory.";
+			}
+	
+			if (type.x == 6){
+				if (connected){
+					(line1.GetComponent<UnityEngine.GUIText>() as UnityEngine.GUIText).text = "Use bumpers to select items";
+				 }else{
+					(line1.GetComponent<UnityEngine.GUIText>() as UnityEngine.GUIText).text = "Press 1-6 to select items and";
+				}
+				
+				// The controller and touch wordings of line1 and line2 are written as two halves
+				// of one sentence, so the two branches must be changed together.
+				if (connected){
+					(line2.GetComponent<UnityEngine.GUIText>() as UnityEngine.GUIText).text = "and powers. Press B to use.";
+				}else{
+					((UnityEngine.GameObject)(UnityEngine.GameObject.Find("GUI/power-mobile"))).SendMessage("doTextureFlash",UnityEngine.SendMessageOptions.DontRequireReceiver);
+					(line2.GetComponent<UnityEngine.GUIText>() as UnityEngine.GUIText).text = "powers. Press button to use.";
+				}
+			}
+	
+			if (type.x == 7){
+				prePrepTutorial(8);
+				(line1.GetComponent<UnityEngine.GUIText>() as UnityEngine.GUIText).text = "You respawn as the baby if you";
+				(line2.GetComponent<UnityEngine.GUIText>() as UnityEngine.GUIText).text = "die! Keep them alive!";
+			}
+			
+			if (type.x == 8){
+				if (connected){
+					(line1.GetComponent<UnityEngine.GUIText>() as UnityEngine.GUIText).text = "Press down with controller next";
+					(line2.GetComponent<UnityEngine.GUIText>() as UnityEngine.GUIText).text = "to a baby to make them sit.";
+				}else{
+					(line1.GetComponent<UnityEngine.GUIText>() as UnityEngine.GUIText).text = "While next to a baby, tap middle";
+					(line2.GetComponent<UnityEngine.GUIText>() as UnityEngine.GUIText).text = "of screen to make them sit";
+				}
+			}
+			
+			if (type.x == 9){
+				prePrepTutorial(10);
+				(line1.GetComponent<UnityEngine.GUIText>() as UnityEngine.GUIText).text = "Assign powers to one of the";
+				(line2.GetComponent<UnityEngine.GUIText>() as UnityEngine.GUIText).text = "assign slots in inventory.";
+			}
+	
+			if (type.x == 10){
+				if (connected){
+					(line1.GetComponent<UnityEngine.GUIText>() as UnityEngine.GUIText).text = "Use bumpers to select powers,";
+				}else{
+					(line1.GetComponent<UnityEngine.GUIText>() as UnityEngine.GUIText).text = "Click gold arrow below, select";
+				}
+				if (connected){
+					(line2.GetComponent<UnityEngine.GUIText>() as UnityEngine.GUIText).text = "then Press B to use.";
+				}else{
+					(line2.GetComponent<UnityEngine.GUIText>() as UnityEngine.GUIText).text = "slot to choose items/powers.";
+				}
+			}
+	
+			if (type.x == 11){
+				(line1.GetComponent<UnityEngine.GUIText>() as UnityEngine.GUIText).text = "You found your first relic!";
+				(line2.GetComponent<UnityEngine.GUIText>() as UnityEngine.GUIText).text = "These can be placed in altars.";
+			}
+	
+			if (type.x == 12){
+				(line1.GetComponent<UnityEngine.GUIText>() as UnityEngine.GUIText).text = "You'll respawn once a player";
+				(line2.GetComponent<UnityEngine.GUIText>() as UnityEngine.GUIText).text = "mates with a deer.";
+			}
+	
+			if (type.x == 13){
+				prePrepTutorial(14);
+				if (connected){
+					(line1.GetComponent<UnityEngine.GUIText>() as UnityEngine.GUIText).text = "Use left joystick to move left";
+				}else{
+					(line1.GetComponent<UnityEngine.GUIText>() as UnityEngine.GUIText).text = "Use left thumb on left side of";
+				}
+				if (connected){
+					(line2.GetComponent<UnityEngine.GUIText>() as UnityEngine.GUIText).text = "and right.";
+				}else{
+					(line2.GetComponent<UnityEngine.GUIText>() as UnityEngine.GUIText).text = "screen to move left and right.";
+				}
+			}
+	
+			if (type.x == 14){
+				if (connected){
+					(line1.GetComponent<UnityEngine.GUIText>() as UnityEngine.GUIText).text = "Press A to jump.";
+				}else{
+					(line1.GetComponent<UnityEngine.GUIText>() as UnityEngine.GUIText).text = "Press large button on";
+				}
+				if (connected){
+					(line2.GetComponent<UnityEngine.GUIText>() as UnityEngine.GUIText).text = "";
+				}else{
+					((UnityEngine.GameObject)(UnityEngine.GameObject.Find("GUI/jump-mobile"))).SendMessage("doFlash",UnityEngine.SendMessageOptions.DontRequireReceiver);
+					(line2.GetComponent<UnityEngine.GUIText>() as UnityEngine.GUIText).text = "right side to jump.";
+				}
+			}
+
+			// This is set after the text is written, so the new wording is in place before it
+			// becomes visible.
+			fadeIn = true;
+	
+		}
+	}
+	
+	/// <summary>
+	/// This is the hold time at the peak before Update starts the fade-out.
+	/// </summary>
+	public virtual IEnumerator setFadeOut (){
+		yield return new UnityEngine.WaitForSeconds(5);
+		fadeOut  =  true;
+	}
+	
+	/// <summary>
+	/// This hides the hint at once and clears the flags, so a new hint can start right away. A
+	/// pending setFadeOut or chained follow-up that was already started will still run later.
+	/// </summary>
+	public virtual void forceOff (){
+		fadeIn = false;
+		fadeOut = false;
+		canFade = true;
+		float clr = 0;
+		UnityEngine.Color newColor = ((gameObject).GetComponent<UnityEngine.GUITexture>() as UnityEngine.GUITexture).color;
+		newColor.a = clr;
+		((gameObject).GetComponent<UnityEngine.GUITexture>() as UnityEngine.GUITexture).color = newColor;
+			
+		float clr2 = 0;
+		UnityEngine.Color newColor2 = ((line1).GetComponent<UnityEngine.GUIText>() as UnityEngine.GUIText).color;
+		newColor2.a = clr2;
+		((line1).GetComponent<UnityEngine.GUIText>() as UnityEngine.GUIText).color = newColor2;
+			
+		float newAlpha = 0;
+		UnityEngine.Color newColor3 = ((line2).GetComponent<UnityEngine.GUIText>() as UnityEngine.GUIText).color;
+		newColor3.a = newAlpha;
+		((line2).GetComponent<UnityEngine.GUIText>() as UnityEngine.GUIText).color = newColor3;
+	}
+	
+	public virtual void prePrepTutorial ( int type  ){
+		StartCoroutine_Auto(prepPostTutorial(type));
+	}
+	
+	/// <summary>
+	/// The follow-up is sent with zero delay and only shows if canFade is true when it fires.
+	/// </summary>
+	public virtual IEnumerator prepPostTutorial ( int type  ){
+		yield return new UnityEngine.WaitForSeconds(6);
+		StartCoroutine_Auto(setTutorial(new UnityEngine.Vector2(type,0)));
+	}
+}
