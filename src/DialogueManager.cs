@@ -208,8 +208,8 @@ public class dialogueManager : MonoBehaviour
             ++step;
             if (step <= dialogueArray.length)
             {
-                // The text is not cleared first, so each page is appended to what is already
-                // shown.
+                // The next page replaces the one shown.
+                dialogueText.text = string.Empty;
                 StartCoroutine_Auto(typeText(dialogueArray[step - 1].ToString()));
             }
             else

@@ -70,6 +70,12 @@ public class babyAnimator : UnityEngine.MonoBehaviour
     // Update is called once per frame
     public virtual void Update()
     {
+        // While eating, the eat frame stays until eatAnimation sets canAnimate again.
+        if (!canAnimate)
+        {
+            return;
+        }
+
         // Only horizontal speed matters here, so the sign is dropped.
         float velocity = controller.velocity.x;
         if (velocity < 0)
@@ -203,8 +209,7 @@ public class babyAnimator : UnityEngine.MonoBehaviour
     public virtual System.Collections.IEnumerator eatAnimation()
     {
         canAnimate = false;
-        // The eat frame holds only until the next Update replaces the texture. Nothing shown here
-        // reads canAnimate.
+        // Update leaves the eat frame alone for 0.2 s while canAnimate is false.
         this.GetComponent<UnityEngine.Renderer>().material.mainTexture = eatTextures[babyType];
         yield return new UnityEngine.WaitForSeconds(0.2f);
         canAnimate = true;

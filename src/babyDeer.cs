@@ -366,7 +366,7 @@ public class babyDeer : MonoBehaviour
 						    jumpCounter = 1.5f;
 				    	}
 				    }
-				    if(rayRight.distance < 6 && controller.velocity.x < -10 && rayRight.transform.name == "forestfireSingle(Clone)")
+				    if(rayRight.distance < 6 && controller.velocity.x > 10 && rayRight.transform.name == "forestfireSingle(Clone)")
 			   		{
 				   		if(controller.isGrounded && jumpCounter <= 0)
 					    {
@@ -385,7 +385,7 @@ public class babyDeer : MonoBehaviour
 						    jumpCounter = 1.5f;
 				    	}
 				    }
-				    if(rayRight.distance < 0.75f && dist > 5 && rayRight.transform.tag == "forestfireSingle(Clone)")
+				    if(rayRight.distance < 0.75f && dist > 5 && rayRight.transform.name == "forestfireSingle(Clone)")
 			   		{
 				   		if(controller.isGrounded && jumpCounter <= 0)
 					    {

@@ -96,14 +96,12 @@ public class blockId : MonoBehaviour
 			{
 				if (clientId < id)
 				{
-					// Here the request is based on the stored client index rather than this
-					// block's index.
-					generator.BroadcastMessage ("checkBlock", (clientId + 3), SendMessageOptions.DontRequireReceiver);
+					generator.BroadcastMessage ("checkBlock", (id + 3), SendMessageOptions.DontRequireReceiver);
 				}
 				
 				if (clientId > id)
 				{
-					generator.BroadcastMessage ("checkPreviousBlock", (clientId - 3), SendMessageOptions.DontRequireReceiver);
+					generator.BroadcastMessage ("checkPreviousBlock", (id - 3), SendMessageOptions.DontRequireReceiver);
 				}
 				
 				clientId = id;

@@ -133,16 +133,12 @@ public class playerAnimator: UnityEngine.MonoBehaviour
 		curJump = youngJump;
 		curMisc = youngMisc;
 
-		// Scale must be applied before xScale is read below, or facing flips would restore the old
-		// size.
+		// Sets the size for the stage and stores xScale, which the facing code in Update keeps.
 		getScale(deerType);
 
 		StartCoroutine(animationSwitch(false));
 
 		cam = UnityEngine.GameObject.Find("001 - Camera/Gameplay Camera");
-		// Unparented, this equals the value getScale already stored. Under a parent it is the
-		// local scale, not the world-space value getScale stores.
-		xScale = this.transform.localScale.x;
 		controller = (UnityEngine.CharacterController)(this.GetComponent(typeof(UnityEngine.CharacterController)));
 
 		// Misc frames 3 down to 0 play the reverse of the death sequence, so the deer appears to
