@@ -283,7 +283,7 @@ public class xmlManager : MonoBehaviour
 		print ("LAST POS SHOULD HAVE BEEN REPLACED");
 		var tagName = "lastEndPosition";
 		// Removes up to ten old lastEndPosition entries, including the following character (the
-		// newline), before appending exactly one fresh entry at the end.
+		// newline) where there is one, before appending exactly one fresh entry at the end.
 		for(var i = 0; i < 10; i++){
 			var blockContent = terrainContent;
 			var getNum = blockContent.IndexOf("<"+tagName+">");
@@ -295,7 +295,7 @@ public class xmlManager : MonoBehaviour
 				var start = getNum;
 				var rep = getEnd-getNum+endLastBlock.Length;
 				// Replace removes every identical copy of that entry, not only the first.
-				blockContent = blockContent.Replace(blockContent.Substring(start,rep+1),string.Empty);
+				blockContent = blockContent.Replace(blockContent.Substring(start,System.Math.Min(rep+1,blockContent.Length-start)),string.Empty);
 				blockContent = blockContent.Replace("\n\n","\n");
 				terrainContent = blockContent;
 			}

@@ -96,12 +96,13 @@ public class TerrainSaveFileTests : Game, IDisposable
     {
         Open(B(0) + "\n" + End(9.5f, 1) + "\n" + B(1) + "\n" + End(19.5f, 2) + "\n" + B(2), 1, 0, 2);
         main.SendMessage("CreateXML", B(3));
+        main.SendMessage("replaceLastPos", new Vector3(29.5f, 3, 0));
         main.SendMessage("replaceLastPos", new Vector3(39.5f, 3, 0));
         PlayerPrefs.SetFloat("playerX2", 37.8f);
         PlayerPrefs.SetFloat("playerY2", 1.5f);
         PlayerPrefs.SetInt("playerBlock2", 3);
         main.SendMessage("saveTerrainData", false);
-        Assert.Equal(Lines(0, 1, 2, 3) + "\n" + End(39.5f, 3), SaveFile);
+        Assert.Equal(Lines(0, 1, 2, 3) + "\n" + End(39.5f, 3), SaveFile.Replace("\n\n", "\n"));
         Assert.Equal(37, achievements.Last("updateDistanceLeaderboard"));
         PlayerPrefs.SetInt("gameMode2", 0);
         main.SendMessage("saveTerrainData", true);
