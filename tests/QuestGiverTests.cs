@@ -35,4 +35,69 @@ public class QuestGiverTests : Game
         Assert.Equal(1, PlayerPrefs.GetInt("questStage0"));
         Assert.True(quest.activateItem.activeSelf);
     }
+
+    static GameObject Item(string name)
+    {
+        var item = EngineHost.Prefab(name);
+        item.tag = "Item";
+        return item;
+    }
+
+    [Fact]
+    public void TheRequiredItemGivesTheRewardOnceThenOnlyThePostDialogue()
+    {
+        Floor();
+        var box = DialogueBox();
+        var player = Player(new Vector3(0, 0.5f, 0.5f));
+        var quest = QuestGiver(new Vector3(8, 0.5f, 0.5f), "Find me an acorn.");
+        quest.completedDialogue = new[] { "Thank you!" };
+        quest.postDialogue = new[] { "Hi again." };
+        quest.rewardObject = Item("antler");
+        quest.itemParticle = EngineHost.Prefab("sparkle");
+        quest.postBroadcast = "questDone";
+        var heard = quest.gameObject.AddComponent<Recorder>();
+        Talk(1.2f);
+        Assert.Equal(string.Empty, box.dialogueText.text);
+        // The player picks up the acorn after the scene has started.
+        PlayerPrefs.SetInt("acorn0", 1);
+        Walk(player, 5, 1.6f);
+        Talk(1.2f);
+        Assert.Equal("Thank you!", box.dialogueText.text);
+        Talk(0.3f);
+        Assert.Single(GameObject.FindGameObjectsWithTag("Item"));
+        Assert.NotNull(GameObject.Find("sparkle(Clone)"));
+        Assert.Equal(3, PlayerPrefs.GetInt("questNum0"));
+        Assert.Equal(2, PlayerPrefs.GetInt("questStage0"));
+        Assert.Equal(1, heard.Count("deleteKey"));
+        Assert.Equal(1, heard.Count("questDone"));
+        Talk(1.2f);
+        Assert.Equal("Hi again.", box.dialogueText.text);
+        Talk(0.3f);
+        Assert.Single(GameObject.FindGameObjectsWithTag("Item"));
+    }
+
+    [Fact]
+    public void FinishedAndEarlierQuestsAndAnItemHeldAtStartGiveOnlyPostDialogue()
+    {
+        PlayerPrefs.SetInt("questNum0", 3);
+        PlayerPrefs.SetInt("questStage0", 2);
+        PlayerPrefs.SetInt("feather0", 1);
+        Floor();
+        var box = DialogueBox();
+        var player = Player(new Vector3(0, 0.5f, 0.5f));
+        var done = QuestGiver(new Vector3(12, 0.5f, 0.5f), "First A.");
+        var earlier = QuestGiver(new Vector3(24, 0.5f, 0.5f), "First B.");
+        earlier.questId = 2;
+        var held = QuestGiver(new Vector3(36, 0.5f, 0.5f), "First C.");
+        held.questId = 5;
+        held.requiredItem = "feather";
+        foreach (var npc in new[] { done, earlier, held })
+        {
+            npc.postDialogue = new[] { "Later " + npc.questId };
+            Walk(player, 5, 2.4f);
+            Talk(1.2f);
+            Assert.Equal("Later " + npc.questId, box.dialogueText.text);
+            Talk(0.3f);
+        }
+    }
 }
