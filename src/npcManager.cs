@@ -246,7 +246,8 @@ public class npcManager : MonoBehaviour
 				BroadcastMessage(postBroadcast, SendMessageOptions.DontRequireReceiver);
 			}
 		}
-		if (state == 0)
+		// Only a first-time talk saves firstStage; a post-quest talk leaves the save as it is.
+		if (state == 0 && canTalk)
 		{
 			// Saving firstStage on every first-time talk can move a save that is further along in
 			// this quest back to firstStage.

@@ -98,6 +98,9 @@ public class QuestGiverTests : Game
             Talk(1.2f);
             Assert.Equal("Later " + npc.questId, box.dialogueText.text);
             Talk(0.3f);
+            Assert.Equal(npc == held ? 5 : 3, PlayerPrefs.GetInt("questNum0"));
+            Assert.Equal(2, PlayerPrefs.GetInt("questStage0"));
+            Assert.False(npc.activateItem.activeSelf);
         }
     }
 }
