@@ -14,7 +14,6 @@ namespace UnityEngine
     public struct NetworkViewID
     {
         internal int id;
-        public override string ToString() => "ViewID " + id;
     }
 
     public static class Network

@@ -22,7 +22,6 @@ namespace UnityEngine
         public static bool operator !=(Object a, Object b) => !(a == b);
         public override bool Equals(object other) => other is Object o ? this == o : other == null && missing(this);
         public override int GetHashCode() => base.GetHashCode();
-        public override string ToString() => name;
 
         /// <summary>Copies a GameObject with its children and components into the scene.</summary>
         public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Scene.copy((GameObject)original, position, rotation);
@@ -47,7 +46,6 @@ namespace UnityEngine
         public int layer { get; set; }
         public Transform transform { get; }
 
-        public GameObject() : this("New Game Object") { }
 
         public GameObject(string name)
         {
