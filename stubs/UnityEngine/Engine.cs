@@ -118,7 +118,7 @@ namespace UnityEngine
             c.resumeFrame = frame + 1;
         }
 
-        internal static void stopCoroutines(GameObject go) => coroutines.RemoveAll(c => !c.owner.gameObject.activeInHierarchy);
+        internal static void stopCoroutines() => coroutines.RemoveAll(c => !c.owner.gameObject.activeInHierarchy);
 
         static void call(MonoBehaviour b, string name)
         {

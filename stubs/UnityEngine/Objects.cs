@@ -64,7 +64,7 @@ namespace UnityEngine
             if (active == value) return;
             active = value;
             if (value) Scene.awaken(this);
-            else Scene.stopCoroutines(this);
+            else Scene.stopCoroutines();
         }
 
         public T AddComponent<T>() where T : Component
