@@ -143,7 +143,6 @@ namespace UnityEngine
             Time.deltaTime = deltaTime;
             Time.exactTime += deltaTime;
             frame++;
-            Physics.sendTriggers();
             var running = active().SelectMany(behaviours).ToArray();
             foreach (var b in running.Where(b => !b.started))
                 if (b.enabled && b.gameObject.activeInHierarchy)
@@ -151,6 +150,7 @@ namespace UnityEngine
                     b.started = true;
                     call(b, "Start");
                 }
+            Physics.sendTriggers();
             foreach (var b in running.Where(b => b.started))
                 if (b.enabled && !b.destroyed && b.gameObject.activeInHierarchy)
                     call(b, "Update");
