@@ -8,7 +8,6 @@ public class objectNetUpdate : MonoBehaviour
 {
 	private Vector3 lastPosition;
 	private Vector3 velocity;
-	private bool grounded = true;
 
 	public virtual void Start()
 	{
@@ -19,8 +18,6 @@ public class objectNetUpdate : MonoBehaviour
 	{
 		if (Time.deltaTime > 0)
 			velocity = (transform.position - lastPosition) / Time.deltaTime;
-		// No vertical movement since the last frame counts as standing on ground.
-		grounded = velocity.y == 0;
 		lastPosition = transform.position;
 	}
 
@@ -29,8 +26,11 @@ public class objectNetUpdate : MonoBehaviour
 		return velocity;
 	}
 
+	/// <summary>
+	/// No vertical movement since the last frame counts as standing on ground.
+	/// </summary>
 	public virtual bool checkGround()
 	{
-		return grounded;
+		return velocity.y == 0;
 	}
 }
