@@ -236,6 +236,7 @@ public class dialogueManager : MonoBehaviour
         }
         else
         {
+            StopAllCoroutines();
             canControl = false;
             dialogueText.text = null;
             dialogueArray = null;

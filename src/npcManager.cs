@@ -227,7 +227,7 @@ public class npcManager : MonoBehaviour
 	{
 		yield return new WaitForSeconds(0.1f);
 		isTalking = false;
-		if (state == 1)
+		if (state == 1 && canTalk)
 		{
 			// Checks canTalk before it is cleared below, so a second stoppedTalking in the same
 			// session gives no second reward.

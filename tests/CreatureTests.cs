@@ -151,12 +151,14 @@ public class CreatureTests : Game
     [Fact]
     public void VolumeHandleFollowsTheMouseWithinItsEndsWhileDragged()
     {
-        var handle = Make("volume", V(0.5f)).AddComponent<volumeMouse>();
-        float Drag(float x) { EngineHost.SetMousePosition(V(x, 100)); Run(Frame); return X(handle); }
+        var handle = Make("volume", V(0.5f, 0.5f)).AddComponent<volumeMouse>();
+        handle.gameObject.AddComponent<GUITexture>();
+        handle.transform.localScale = V(0.05f, 0.05f);
+        float Drag(float x) { EngineHost.SetMousePosition(V(x, 384)); Run(Frame); return X(handle); }
         EngineHost.PressMouseButton(0);
         Assert.Equal(0.5f, Drag(450));
-        handle.SendMessage("OnMouseEnter");
         EngineHost.PressMouseButton(0);
+        Assert.Equal(520 / 1024f, Drag(520));
         Assert.Equal(450 / 1024f, Drag(450));
         Assert.Equal(0.3875f, Drag(100));
         Assert.Equal(0.6125f, Drag(1000));

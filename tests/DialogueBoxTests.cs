@@ -149,5 +149,13 @@ public class DialogueBoxTests : Game
         Assert.True(string.IsNullOrEmpty(Text));
         Assert.Equal(2, player.Count("stoppedTalking"));
         Assert.Equal(1, talker.Count("stoppedTalking"));
+        // Cut short while typing, then a new dialogue shows its own page only.
+        player.tag = "Player";
+        box.SendMessage("startDialogue", Lines(3));
+        Run(0.62f);
+        box.SendMessage("proceed", false);
+        box.SendMessage("startDialogue", new[] { "Good" });
+        Run(1f);
+        Assert.Equal("Good", Text);
     }
 }

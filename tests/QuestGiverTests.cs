@@ -70,10 +70,17 @@ public class QuestGiverTests : Game
         Assert.Equal(2, PlayerPrefs.GetInt("questStage0"));
         Assert.Equal(1, heard.Count("deleteKey"));
         Assert.Equal(1, heard.Count("questDone"));
+        // A later quest giver saves the next quest; a post talk here leaves that save alone.
+        PlayerPrefs.SetInt("questNum0", 4);
+        PlayerPrefs.SetInt("questStage0", 1);
         Talk(1.2f);
         Assert.Equal("Hi again.", box.dialogueText.text);
         Talk(0.3f);
         Assert.Single(GameObject.FindGameObjectsWithTag("Item"));
+        Assert.Equal(4, PlayerPrefs.GetInt("questNum0"));
+        Assert.Equal(1, PlayerPrefs.GetInt("questStage0"));
+        Assert.Equal(1, heard.Count("deleteKey"));
+        Assert.Equal(1, heard.Count("questDone"));
     }
 
     [Fact]
@@ -98,7 +105,7 @@ public class QuestGiverTests : Game
             Talk(1.2f);
             Assert.Equal("Later " + npc.questId, box.dialogueText.text);
             Talk(0.3f);
-            Assert.Equal(npc == held ? 5 : 3, PlayerPrefs.GetInt("questNum0"));
+            Assert.Equal(3, PlayerPrefs.GetInt("questNum0"));
             Assert.Equal(2, PlayerPrefs.GetInt("questStage0"));
             Assert.False(npc.activateItem.activeSelf);
         }

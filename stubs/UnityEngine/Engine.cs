@@ -42,6 +42,7 @@ namespace UnityEngine
         internal static readonly List<GameObject> objects = new List<GameObject>();
         internal static readonly List<Object> destroyQueue = new List<Object>();
         internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
+        static readonly HashSet<GameObject> mouseOver = new HashSet<GameObject>();
         internal static int frame;
         static readonly Dictionary<(Type, string), MethodInfo[]> methodCache = new Dictionary<(Type, string), MethodInfo[]>();
 
@@ -138,6 +139,20 @@ namespace UnityEngine
             foreach (var child in go.transform.children.ToArray()) awaken(child.gameObject);
         }
 
+        /// <summary>OnMouseEnter / OnMouseExit as the cursor comes over or leaves a GUITexture with no pixel inset.</summary>
+        static void sendMouseOver()
+        {
+            foreach (var go in active().Where(o => o.components.OfType<GUITexture>().Any()))
+            {
+                var p = go.transform.position;
+                var s = go.transform.localScale;
+                bool inside = Math.Abs(Input.mousePosition.x - p.x * Screen.width) <= s.x * Screen.width / 2
+                    && Math.Abs(Input.mousePosition.y - p.y * Screen.height) <= s.y * Screen.height / 2;
+                if (inside ? mouseOver.Add(go) : mouseOver.Remove(go))
+                    send(new[] { go }, inside ? "OnMouseEnter" : "OnMouseExit", null, SendMessageOptions.DontRequireReceiver);
+            }
+        }
+
         internal static void step(float deltaTime)
         {
             Time.deltaTime = deltaTime;
@@ -151,6 +166,7 @@ namespace UnityEngine
                     call(b, "Start");
                 }
             Physics.sendTriggers();
+            sendMouseOver();
             foreach (var b in running.Where(b => b.started))
                 if (b.enabled && !b.destroyed && b.gameObject.activeInHierarchy)
                     call(b, "Update");
@@ -249,6 +265,7 @@ namespace UnityEngine
             objects.Clear();
             destroyQueue.Clear();
             coroutines.Clear();
+            mouseOver.Clear();
             frame = 0;
             Time.deltaTime = 0;
             Time.exactTime = 0;
