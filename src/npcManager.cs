@@ -227,11 +227,11 @@ public class npcManager : MonoBehaviour
 	{
 		yield return new WaitForSeconds(0.1f);
 		isTalking = false;
+		// Only a talk that is still enabled completes the quest; canTalk is cleared below, so a
+		// second stoppedTalking in the same session gives no second reward or save.
 		if (state == 1 && canTalk)
 		{
-			// Checks canTalk before it is cleared below, so a second stoppedTalking in the same
-			// session gives no second reward.
-			if (rewardObject != null && canTalk)
+			if (rewardObject != null)
 			{
 				spawnReward();
 			}
