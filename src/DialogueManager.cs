@@ -245,7 +245,10 @@ public class dialogueManager : MonoBehaviour
             isTalking = false;
             fadeOut = true;
             fadeIn = false;
-            GameObject.FindGameObjectWithTag("Player").SendMessage("stoppedTalking", SendMessageOptions.DontRequireReceiver);
+            GameObject gameObject2 = GameObject.FindGameObjectWithTag("Player");
+            if (gameObject2 == null)
+                gameObject2 = GameObject.FindGameObjectWithTag("invisible");
+            gameObject2.SendMessage("stoppedTalking", SendMessageOptions.DontRequireReceiver);
             if (finishedTarget != null)
                 finishedTarget.SendMessage("cutShort", SendMessageOptions.DontRequireReceiver);
             itemBar.BroadcastMessage("recoverItemBar", SendMessageOptions.DontRequireReceiver);

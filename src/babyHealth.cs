@@ -43,7 +43,8 @@ public class babyHealth : MonoBehaviour
     }
 	void spikeHit()
 	{
-		Instantiate(deathAnimation,transform.position, Quaternion.Euler(0, 0, 0));
+		if(deathAnimation != null)
+			Instantiate(deathAnimation,transform.position, Quaternion.Euler(0, 0, 0));
 		Destroy(gameObject);
 	}
 }

@@ -76,14 +76,14 @@ public class deerAnimator : MonoBehaviour
 		    if(x == 0 && canIdle == true)
 		    {
 			    counter += Time.deltaTime * frameRate;
-			    // Stops one frame before the end, so the last idle texture is never shown. After a
-			    // cycle, idling pauses for 1.5–4 s in resetIdle.
-			    if(counter < (idleTextures.Length)-1 && counter > i)
+			    // Shows every idle texture once. After a cycle, idling pauses for 1.5–4 s in
+			    // resetIdle.
+			    if(counter < idleTextures.Length && counter > i)
 			    {
 		        	GetComponent<Renderer>().material.mainTexture = idleTextures[i];
 		        	i++;
 		        }
-			    if(counter > idleTextures.Length-1)
+			    if(counter > idleTextures.Length)
 			    {
 				    counter = 0;
 				    i =  0;
@@ -115,12 +115,12 @@ public class deerAnimator : MonoBehaviour
 		    if(canIdle == true)
 		    {
 			    counter += Time.deltaTime * frameRate;
-			    if(counter < (idleTextures.Length)-1 && counter > i)
+			    if(counter < idleTextures.Length && counter > i)
 			    {
 		        	GetComponent<Renderer>().material.mainTexture = idleTextures[i];
 		        	i++;
 		        }
-			    if(counter > idleTextures.Length-1)
+			    if(counter > idleTextures.Length)
 			    {
 				    counter = 0;
 				    i =  0;

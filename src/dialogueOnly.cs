@@ -72,9 +72,9 @@ public class dialogueOnly : MonoBehaviour
 			{
 				num = PlayerPrefs.GetInt("questNum" + saveNum);
 				num2 = PlayerPrefs.GetInt("questStage" + saveNum);
-				// Stage must be strictly past questStage, so a save sitting exactly at this stage
-				// still gets the first dialogue and the item.
-				if (num >= questId && num2 > questStage)
+				// A later quest, or this quest strictly past questStage, ends the talk; a save
+				// sitting exactly at this stage still gets the first dialogue and the item.
+				if (num > questId || num == questId && num2 > questStage)
 				{
 					itemAfterTalking = null;
 					canTalk = false;

@@ -77,10 +77,11 @@ public class npcManager : MonoBehaviour
 		{
 			canTalk = false;
 		}
-		// A stored value of 1 for requiredItem disables talking; the reward then cannot be given
-		// again after the scene reloads.
+		// A stored value of 1 for requiredItem disables talking only once this quest is finished,
+		// so the reward cannot be given again after the scene reloads; an item held on an open
+		// quest still completes it.
 		state = PlayerPrefs.GetInt(requiredItem + saveNum);
-		if (state == 1)
+		if (state == 1 && num == questId && num2 >= completedStage)
 		{
 			canTalk = false;
 		}

@@ -1193,7 +1193,10 @@ public class playerAnimator: UnityEngine.MonoBehaviour
 	public virtual IEnumerator checkElderAchieve()
 	{
 		yield return new UnityEngine.WaitForSeconds(6);
-		if (deerType == 5)
+		// Only the offline deer or the locally owned one earns it; a remote copy's stage is
+		// another player's.
+		bool isLocal = (UnityEngine.Network.isServer == false && UnityEngine.Network.isClient == false) || this.GetComponent<UnityEngine.NetworkView>().isMine;
+		if (deerType == 5 && isLocal)
 		{
 			int checkNum = UnityEngine.PlayerPrefs.GetInt("chooseElder");
 

@@ -32,7 +32,8 @@ public class tutorialManager : UnityEngine.MonoBehaviour
 		// unplug up to 2 seconds late.
 		while (true){
 			string[] controllers  =  UnityEngine.Input.GetJoystickNames();
-			if (controllers.Length > 0){
+			// An unplugged controller leaves an empty name in the list.
+			if (Array.Exists(controllers, name => name != string.Empty)){
 				connected = true;
 			}else{
 				connected = false;
@@ -108,10 +109,12 @@ public class tutorialManager : UnityEngine.MonoBehaviour
 		if (canFade && type.x != 0){
 			if (type.y != 0){
 				yield return new UnityEngine.WaitForSeconds(type.y);
+				// A hint that started during the delay drops this one.
+				if (!canFade){
+					yield break;
+				}
 			}
 			
-			// canFade is cleared only after the delay, so a second request arriving during that
-			// wait still passes the check above and can start alongside this one.
 			canFade = false;
 	
 			var usingSwipe  =  false;

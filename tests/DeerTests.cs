@@ -35,9 +35,10 @@ public class DeerTests : Game
     {
         var deer = Deer();
         Run(0.3f);
-        Assert.Equal("idle1", Tex(deer));
+        Assert.Equal("idle2", Tex(deer));
+        Run(0.1f);
         float rest = 0;
-        for (; Tex(deer) == "idle1" && rest < 9; rest += Frame) Run(Frame);
+        for (; Tex(deer) == "idle2" && rest < 9; rest += Frame) Run(Frame);
         Assert.InRange(rest, 1.45f, 4.05f);
         Assert.Equal("idle0", Tex(deer));
     }

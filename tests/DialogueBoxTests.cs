@@ -149,11 +149,11 @@ public class DialogueBoxTests : Game
         Assert.True(string.IsNullOrEmpty(Text));
         Assert.Equal(2, player.Count("stoppedTalking"));
         Assert.Equal(1, talker.Count("stoppedTalking"));
-        // Cut short while typing, then a new dialogue shows its own page only.
-        player.tag = "Player";
+        // Cut short while typing tells the invisible player too, then a new dialogue shows its own page only.
         box.SendMessage("startDialogue", Lines(3));
         Run(0.62f);
         box.SendMessage("proceed", false);
+        Assert.Equal(3, player.Count("stoppedTalking"));
         box.SendMessage("startDialogue", new[] { "Good" });
         Run(1f);
         Assert.Equal("Good", Text);

@@ -260,5 +260,9 @@ public class PlayerDeerTests : Game
             r.transform.position += Vector3.right * -0.04f;
         Assert.StartsWith("youngWalk", Tex(r));
         Assert.Equal(-2, r.transform.localScale.x);
+        // Another player's elder stage reaches its remote copy; the elder achievement isn't ours.
+        r.GetComponent<NetworkView>().RPC("networkSwitch", RPCMode.AllBuffered, 5, false);
+        Run(0.5f);
+        Assert.DoesNotContain("chooseElder", ach.heard.Select(h => h.value));
     }
 }

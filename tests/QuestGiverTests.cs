@@ -84,7 +84,7 @@ public class QuestGiverTests : Game
     }
 
     [Fact]
-    public void FinishedAndEarlierQuestsAndAnItemHeldAtStartGiveOnlyPostDialogue()
+    public void FinishedAndEarlierQuestsGiveOnlyPostDialogueAndAnItemHeldAtStartCompletesItsQuest()
     {
         PlayerPrefs.SetInt("questNum0", 3);
         PlayerPrefs.SetInt("questStage0", 2);
@@ -95,10 +95,7 @@ public class QuestGiverTests : Game
         var done = QuestGiver(new Vector3(12, 0.5f, 0.5f), "First A.");
         var earlier = QuestGiver(new Vector3(24, 0.5f, 0.5f), "First B.");
         earlier.questId = 2;
-        var held = QuestGiver(new Vector3(36, 0.5f, 0.5f), "First C.");
-        held.questId = 5;
-        held.requiredItem = "feather";
-        foreach (var npc in new[] { done, earlier, held })
+        foreach (var npc in new[] { done, earlier })
         {
             npc.postDialogue = new[] { "Later " + npc.questId };
             Walk(player, 5, 2.4f);
@@ -109,5 +106,16 @@ public class QuestGiverTests : Game
             Assert.Equal(2, PlayerPrefs.GetInt("questStage0"));
             Assert.False(npc.activateItem.activeSelf);
         }
+        // The feather was picked up before the scene loaded; its open quest still completes.
+        var held = QuestGiver(new Vector3(36, 0.5f, 0.5f), "First C.");
+        held.questId = 5;
+        held.requiredItem = "feather";
+        held.completedDialogue = new[] { "Thanks C." };
+        Walk(player, 5, 2.4f);
+        Talk(1.2f);
+        Assert.Equal("Thanks C.", box.dialogueText.text);
+        Talk(0.3f);
+        Assert.Equal(5, PlayerPrefs.GetInt("questNum0"));
+        Assert.Equal(2, PlayerPrefs.GetInt("questStage0"));
     }
 }

@@ -60,7 +60,7 @@ public class TalkingCharacterTests : Game
     }
 
     [Fact]
-    public void TalkOnlyOnceAndAnItemKeyAtOneLeaveOnlyThePostDialogue()
+    public void TalkOnlyOnceAnItemKeyAtOneAndALaterQuestLeaveOnlyThePostDialogue()
     {
         PlayerPrefs.SetInt("acorn0", 1);
         Floor();
@@ -78,5 +78,13 @@ public class TalkingCharacterTests : Game
         Assert.Equal(1, Items);
         Assert.Equal(1, held.GetComponent<Recorder>().Count("deleteKey"));
         Assert.Equal(0, once.GetComponent<Recorder>().Count("deleteKey"));
+        // A save on a later quest, even at a lower stage, leaves only the post dialogue too.
+        PlayerPrefs.SetInt("questNum0", 4);
+        var passed = Character(36, "pinecone", "Take a cone.");
+        passed.questStage = 2;
+        Walk(player, 5, 2.4f);
+        TalkTo("Bye.");
+        Assert.Equal(4, PlayerPrefs.GetInt("questNum0"));
+        Assert.Equal(1, Items);
     }
 }
