@@ -47,53 +47,53 @@ public class tutorialManager : UnityEngine.MonoBehaviour
 		if (fadeIn){
 			// The panel's own alpha rises at 1.5 per second, so reaching the 0.5 stop takes about
 			// a third of a second from zero.
-			float clr  =  (((gameObject).GetComponent<UnityEngine.GUITexture>() as UnityEngine.GUITexture).color.a + UnityEngine.Time.deltaTime * 1.5f);
-			UnityEngine.Color newColor  =  ((gameObject).GetComponent<UnityEngine.GUITexture>() as UnityEngine.GUITexture).color;
+			float clr  =  (GetComponent<UnityEngine.GUITexture>().color.a + UnityEngine.Time.deltaTime * 1.5f);
+			UnityEngine.Color newColor  =  GetComponent<UnityEngine.GUITexture>().color;
 			newColor.a = clr;
-			((gameObject).GetComponent<UnityEngine.GUITexture>() as UnityEngine.GUITexture).color = newColor;
+			GetComponent<UnityEngine.GUITexture>().color = newColor;
 			
 			// The first text line fades at twice the panel's rate, 3 per second, so it reaches
 			// full opacity while the panel is still at about 0.5.
-			float clr2  =  (((line1).GetComponent<UnityEngine.GUIText>() as UnityEngine.GUIText).color.a + UnityEngine.Time.deltaTime * 3);
-			UnityEngine.Color newColor2  =  ((line1).GetComponent<UnityEngine.GUIText>() as UnityEngine.GUIText).color;
+			float clr2  =  (line1.color.a + UnityEngine.Time.deltaTime * 3);
+			UnityEngine.Color newColor2  =  line1.color;
 			newColor2.a = clr2;
-			((line1).GetComponent<UnityEngine.GUIText>() as UnityEngine.GUIText).color = newColor2;
+			line1.color = newColor2;
 			
 			// The second line copies the first line's alpha instead of stepping on its own, so
 			// both lines always fade together.
-			float newAlpha  =  ((line1).GetComponent<UnityEngine.GUIText>() as UnityEngine.GUIText).color.a;
-			UnityEngine.Color newColor3  =  ((line2).GetComponent<UnityEngine.GUIText>() as UnityEngine.GUIText).color;
+			float newAlpha  =  line1.color.a;
+			UnityEngine.Color newColor3  =  line2.color;
 			newColor3.a = newAlpha;
-			((line2).GetComponent<UnityEngine.GUIText>() as UnityEngine.GUIText).color = newColor3;
+			line2.color = newColor3;
 			
 			// Only the panel's alpha ends the fade-in. At 0.5 the text is already near 1, and
 			// setFadeOut then holds the hint for 5 seconds before fading.
-			if (((gameObject).GetComponent<UnityEngine.GUITexture>() as UnityEngine.GUITexture).color.a >= 0.5f){
+			if (GetComponent<UnityEngine.GUITexture>().color.a >= 0.5f){
 				fadeIn = false;
 				StartCoroutine_Auto(setFadeOut());
 			}
 		}
 		
 		if (fadeOut){
-			float clr  =  (((gameObject).GetComponent<UnityEngine.GUITexture>() as UnityEngine.GUITexture).color.a - UnityEngine.Time.deltaTime * 1.5f);
-			UnityEngine.Color newColor  =  ((gameObject).GetComponent<UnityEngine.GUITexture>() as UnityEngine.GUITexture).color;
+			float clr  =  (GetComponent<UnityEngine.GUITexture>().color.a - UnityEngine.Time.deltaTime * 1.5f);
+			UnityEngine.Color newColor  =  GetComponent<UnityEngine.GUITexture>().color;
 			newColor.a = clr;
-			((gameObject).GetComponent<UnityEngine.GUITexture>() as UnityEngine.GUITexture).color = newColor;
+			GetComponent<UnityEngine.GUITexture>().color = newColor;
 			
-			float clr2  =  (((line1).GetComponent<UnityEngine.GUIText>() as UnityEngine.GUIText).color.a - UnityEngine.Time.deltaTime * 3);
-			UnityEngine.Color newColor2  =  ((line1).GetComponent<UnityEngine.GUIText>() as UnityEngine.GUIText).color;
+			float clr2  =  (line1.color.a - UnityEngine.Time.deltaTime * 3);
+			UnityEngine.Color newColor2  =  line1.color;
 			newColor2.a = clr2;
-			((line1).GetComponent<UnityEngine.GUIText>() as UnityEngine.GUIText).color = newColor2;
+			line1.color = newColor2;
 			
-			float newAlpha  =  ((line1).GetComponent<UnityEngine.GUIText>() as UnityEngine.GUIText).color.a;
-			UnityEngine.Color newColor3  =  ((line2).GetComponent<UnityEngine.GUIText>() as UnityEngine.GUIText).color;
+			float newAlpha  =  line1.color.a;
+			UnityEngine.Color newColor3  =  line2.color;
 			newColor3.a = newAlpha;
-			((line2).GetComponent<UnityEngine.GUIText>() as UnityEngine.GUIText).color = newColor3;
+			line2.color = newColor3;
 			
 			// The fade-out ends once the panel reaches zero. The text falls twice as fast, so it
 			// is already below zero by then. Clearing canFade here is what lets the next hint
 			// start.
-			if (((gameObject).GetComponent<UnityEngine.GUITexture>() as UnityEngine.GUITexture).color.a <= 0){
+			if (GetComponent<UnityEngine.GUITexture>().color.a <= 0){
 				fadeOut = false;
 				canFade = true;
 			}
@@ -138,142 +138,142 @@ public class tutorialManager : UnityEngine.MonoBehaviour
 			if (type.x == 1){
 				prePrepTutorial(5);
 				if (connected){
-					(line1.GetComponent<UnityEngine.GUIText>() as UnityEngine.GUIText).text = "Press Y to open inventory";
-					(line2.GetComponent<UnityEngine.GUIText>() as UnityEngine.GUIText).text = "and manage items and powers.";
+					line1.text = "Press Y to open inventory";
+					line2.text = "and manage items and powers.";
 				}else{
-					(line1.GetComponent<UnityEngine.GUIText>() as UnityEngine.GUIText).text = "Press stats in the top left";
-					(line2.GetComponent<UnityEngine.GUIText>() as UnityEngine.GUIText).text = "corner to open inventory.";
+					line1.text = "Press stats in the top left";
+					line2.text = "corner to open inventory.";
 				}
 			}
 	
 			if (type.x == 2){
 				if (connected){
-					(line1.GetComponent<UnityEngine.GUIText>() as UnityEngine.GUIText).text = "To attack, move toward an";
-					(line2.GetComponent<UnityEngine.GUIText>() as UnityEngine.GUIText).text = "enemy and press the X Button.";
+					line1.text = "To attack, move toward an";
+					line2.text = "enemy and press the X Button.";
 				}else{
 					if (usingSwipe){
-						(line1.GetComponent<UnityEngine.GUIText>() as UnityEngine.GUIText).text = "To attack, swipe left or";
-						(line2.GetComponent<UnityEngine.GUIText>() as UnityEngine.GUIText).text = "right in middle of screen.";
+						line1.text = "To attack, swipe left or";
+						line2.text = "right in middle of screen.";
 					}
 					if (usingButton){
-						((UnityEngine.GameObject)(UnityEngine.GameObject.Find("GUI/skill-mobile"))).SendMessage("doFlash",UnityEngine.SendMessageOptions.DontRequireReceiver);
-						(line1.GetComponent<UnityEngine.GUIText>() as UnityEngine.GUIText).text = "To attack, move toward an";
-						(line2.GetComponent<UnityEngine.GUIText>() as UnityEngine.GUIText).text = "enemy and press S button.";
+						UnityEngine.GameObject.Find("GUI/skill-mobile").SendMessage("doFlash",UnityEngine.SendMessageOptions.DontRequireReceiver);
+						line1.text = "To attack, move toward an";
+						line2.text = "enemy and press S button.";
 					}
 				}
 			}
 	
 			if (type.x == 3){
 				if (connected){
-					(line1.GetComponent<UnityEngine.GUIText>() as UnityEngine.GUIText).text = "Press down on controller to";
+					line1.text = "Press down on controller to";
 				}else{
-					(line1.GetComponent<UnityEngine.GUIText>() as UnityEngine.GUIText).text = "Tap middle of screen";
+					line1.text = "Tap middle of screen";
 				}
-				(line2.GetComponent<UnityEngine.GUIText>() as UnityEngine.GUIText).text = "eat food and replenish hunger.";
+				line2.text = "eat food and replenish hunger.";
 			}
 	
 			if (type.x == 4){
 				if (connected){
-					(line1.GetComponent<UnityEngine.GUIText>() as UnityEngine.GUIText).text = "Press down on controller to";
+					line1.text = "Press down on controller to";
 				 }else{
-					(line1.GetComponent<UnityEngine.GUIText>() as UnityEngine.GUIText).text = "Tap middle of screen";
+					line1.text = "Tap middle of screen";
 				}
-				(line2.GetComponent<UnityEngine.GUIText>() as UnityEngine.GUIText).text = "interact with others.";
+				line2.text = "interact with others.";
 			}
 	
 			if (type.x == 5){
 				prePrepTutorial(6);
-				(line1.GetComponent<UnityEngine.GUIText>() as UnityEngine.GUIText).text = "Assign items and powers to 1-6";
-				(line2.GetComponent<UnityEngine.GUIText>() as UnityEngine.GUIText).text = "slots in inventory.";
+				line1.text = "Assign items and powers to 1-6";
+				line2.text = "slots in inventory.";
 			}
 	
 			if (type.x == 6){
 				if (connected){
-					(line1.GetComponent<UnityEngine.GUIText>() as UnityEngine.GUIText).text = "Use bumpers to select items";
+					line1.text = "Use bumpers to select items";
 				 }else{
-					(line1.GetComponent<UnityEngine.GUIText>() as UnityEngine.GUIText).text = "Press 1-6 to select items and";
+					line1.text = "Press 1-6 to select items and";
 				}
 				
 				// The controller and touch wordings of line1 and line2 are written as two halves
 				// of one sentence, so the two branches must be changed together.
 				if (connected){
-					(line2.GetComponent<UnityEngine.GUIText>() as UnityEngine.GUIText).text = "and powers. Press B to use.";
+					line2.text = "and powers. Press B to use.";
 				}else{
-					((UnityEngine.GameObject)(UnityEngine.GameObject.Find("GUI/power-mobile"))).SendMessage("doTextureFlash",UnityEngine.SendMessageOptions.DontRequireReceiver);
-					(line2.GetComponent<UnityEngine.GUIText>() as UnityEngine.GUIText).text = "powers. Press button to use.";
+					UnityEngine.GameObject.Find("GUI/power-mobile").SendMessage("doTextureFlash",UnityEngine.SendMessageOptions.DontRequireReceiver);
+					line2.text = "powers. Press button to use.";
 				}
 			}
 	
 			if (type.x == 7){
 				prePrepTutorial(8);
-				(line1.GetComponent<UnityEngine.GUIText>() as UnityEngine.GUIText).text = "You respawn as the baby if you";
-				(line2.GetComponent<UnityEngine.GUIText>() as UnityEngine.GUIText).text = "die! Keep them alive!";
+				line1.text = "You respawn as the baby if you";
+				line2.text = "die! Keep them alive!";
 			}
 			
 			if (type.x == 8){
 				if (connected){
-					(line1.GetComponent<UnityEngine.GUIText>() as UnityEngine.GUIText).text = "Press down with controller next";
-					(line2.GetComponent<UnityEngine.GUIText>() as UnityEngine.GUIText).text = "to a baby to make them sit.";
+					line1.text = "Press down with controller next";
+					line2.text = "to a baby to make them sit.";
 				}else{
-					(line1.GetComponent<UnityEngine.GUIText>() as UnityEngine.GUIText).text = "While next to a baby, tap middle";
-					(line2.GetComponent<UnityEngine.GUIText>() as UnityEngine.GUIText).text = "of screen to make them sit";
+					line1.text = "While next to a baby, tap middle";
+					line2.text = "of screen to make them sit";
 				}
 			}
 			
 			if (type.x == 9){
 				prePrepTutorial(10);
-				(line1.GetComponent<UnityEngine.GUIText>() as UnityEngine.GUIText).text = "Assign powers to one of the";
-				(line2.GetComponent<UnityEngine.GUIText>() as UnityEngine.GUIText).text = "assign slots in inventory.";
+				line1.text = "Assign powers to one of the";
+				line2.text = "assign slots in inventory.";
 			}
 	
 			if (type.x == 10){
 				if (connected){
-					(line1.GetComponent<UnityEngine.GUIText>() as UnityEngine.GUIText).text = "Use bumpers to select powers,";
+					line1.text = "Use bumpers to select powers,";
 				}else{
-					(line1.GetComponent<UnityEngine.GUIText>() as UnityEngine.GUIText).text = "Click gold arrow below, select";
+					line1.text = "Click gold arrow below, select";
 				}
 				if (connected){
-					(line2.GetComponent<UnityEngine.GUIText>() as UnityEngine.GUIText).text = "then Press B to use.";
+					line2.text = "then Press B to use.";
 				}else{
-					(line2.GetComponent<UnityEngine.GUIText>() as UnityEngine.GUIText).text = "slot to choose items/powers.";
+					line2.text = "slot to choose items/powers.";
 				}
 			}
 	
 			if (type.x == 11){
-				(line1.GetComponent<UnityEngine.GUIText>() as UnityEngine.GUIText).text = "You found your first relic!";
-				(line2.GetComponent<UnityEngine.GUIText>() as UnityEngine.GUIText).text = "These can be placed in altars.";
+				line1.text = "You found your first relic!";
+				line2.text = "These can be placed in altars.";
 			}
 	
 			if (type.x == 12){
-				(line1.GetComponent<UnityEngine.GUIText>() as UnityEngine.GUIText).text = "You'll respawn once a player";
-				(line2.GetComponent<UnityEngine.GUIText>() as UnityEngine.GUIText).text = "mates with a deer.";
+				line1.text = "You'll respawn once a player";
+				line2.text = "mates with a deer.";
 			}
 	
 			if (type.x == 13){
 				prePrepTutorial(14);
 				if (connected){
-					(line1.GetComponent<UnityEngine.GUIText>() as UnityEngine.GUIText).text = "Use left joystick to move left";
+					line1.text = "Use left joystick to move left";
 				}else{
-					(line1.GetComponent<UnityEngine.GUIText>() as UnityEngine.GUIText).text = "Use left thumb on left side of";
+					line1.text = "Use left thumb on left side of";
 				}
 				if (connected){
-					(line2.GetComponent<UnityEngine.GUIText>() as UnityEngine.GUIText).text = "and right.";
+					line2.text = "and right.";
 				}else{
-					(line2.GetComponent<UnityEngine.GUIText>() as UnityEngine.GUIText).text = "screen to move left and right.";
+					line2.text = "screen to move left and right.";
 				}
 			}
 	
 			if (type.x == 14){
 				if (connected){
-					(line1.GetComponent<UnityEngine.GUIText>() as UnityEngine.GUIText).text = "Press A to jump.";
+					line1.text = "Press A to jump.";
 				}else{
-					(line1.GetComponent<UnityEngine.GUIText>() as UnityEngine.GUIText).text = "Press large button on";
+					line1.text = "Press large button on";
 				}
 				if (connected){
-					(line2.GetComponent<UnityEngine.GUIText>() as UnityEngine.GUIText).text = "";
+					line2.text = "";
 				}else{
-					((UnityEngine.GameObject)(UnityEngine.GameObject.Find("GUI/jump-mobile"))).SendMessage("doFlash",UnityEngine.SendMessageOptions.DontRequireReceiver);
-					(line2.GetComponent<UnityEngine.GUIText>() as UnityEngine.GUIText).text = "right side to jump.";
+					UnityEngine.GameObject.Find("GUI/jump-mobile").SendMessage("doFlash",UnityEngine.SendMessageOptions.DontRequireReceiver);
+					line2.text = "right side to jump.";
 				}
 			}
 
@@ -300,20 +300,17 @@ public class tutorialManager : UnityEngine.MonoBehaviour
 		fadeIn = false;
 		fadeOut = false;
 		canFade = true;
-		float clr = 0;
-		UnityEngine.Color newColor = ((gameObject).GetComponent<UnityEngine.GUITexture>() as UnityEngine.GUITexture).color;
-		newColor.a = clr;
-		((gameObject).GetComponent<UnityEngine.GUITexture>() as UnityEngine.GUITexture).color = newColor;
+		UnityEngine.Color newColor = GetComponent<UnityEngine.GUITexture>().color;
+		newColor.a = 0;
+		GetComponent<UnityEngine.GUITexture>().color = newColor;
 			
-		float clr2 = 0;
-		UnityEngine.Color newColor2 = ((line1).GetComponent<UnityEngine.GUIText>() as UnityEngine.GUIText).color;
-		newColor2.a = clr2;
-		((line1).GetComponent<UnityEngine.GUIText>() as UnityEngine.GUIText).color = newColor2;
+		UnityEngine.Color newColor2 = line1.color;
+		newColor2.a = 0;
+		line1.color = newColor2;
 			
-		float newAlpha = 0;
-		UnityEngine.Color newColor3 = ((line2).GetComponent<UnityEngine.GUIText>() as UnityEngine.GUIText).color;
-		newColor3.a = newAlpha;
-		((line2).GetComponent<UnityEngine.GUIText>() as UnityEngine.GUIText).color = newColor3;
+		UnityEngine.Color newColor3 = line2.color;
+		newColor3.a = 0;
+		line2.color = newColor3;
 	}
 	
 	public virtual void prePrepTutorial ( int type  ){

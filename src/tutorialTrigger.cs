@@ -14,7 +14,7 @@ public class tutorialTrigger : UnityEngine.MonoBehaviour
 		// Both tags start the hint. The trigger removes itself only once the box is found, so
 		// while the box is inactive it can fire again on every entry.
 		if (other.tag == "Player" || other.tag == "invisible"){
-			var tutorialBox  =  ((UnityEngine.GameObject)(UnityEngine.GameObject.Find("tutorialBox")));
+			var tutorialBox  =  UnityEngine.GameObject.Find("tutorialBox");
 			
 			if (tutorialBox != null){
 				tutorialBox.SendMessage("setTutorial",new UnityEngine.Vector2(tutorialType,delay),UnityEngine.SendMessageOptions.DontRequireReceiver);
