@@ -27,8 +27,7 @@ public class catfishBehavior : MonoBehaviour
         // Each fish gets its own speed, between 1.75 and 3 units per second.
         speed = UnityEngine.Random.Range(1.75f, 3f);
         // Range with int bounds excludes the maximum, so this is a coin flip between 0 and 1.
-        int num = UnityEngine.Random.Range(0, 2);
-        if (num == 0)
+        if (UnityEngine.Random.Range(0, 2) == 0)
             goingLeft = true;
         else
             goingLeft = false;

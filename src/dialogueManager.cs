@@ -101,11 +101,8 @@ public class dialogueManager : MonoBehaviour
             {
                 if (!mobilePressed)
                 {
-                    int index = 0;
-                    Touch[] touches = Input.touches;
-                    for (int length = touches.Length; index < length; ++index)
+                    foreach (Touch touch in Input.touches)
                     {
-                        Touch touch = touches[index];
                         // Only touches between one quarter and three quarters of the screen width
                         // count, e.g. 240 to 720 on a 960 wide screen.
                         if (touch.position.x > Screen.width / 4)
@@ -222,12 +219,12 @@ public class dialogueManager : MonoBehaviour
                 isTalking = false;
                 fadeOut = true;
                 fadeIn = false;
-                GameObject gameObject1 = GameObject.FindGameObjectWithTag("Player");
+                GameObject player = GameObject.FindGameObjectWithTag("Player");
                 // If no object is tagged Player, the one tagged invisible gets the message
                 // instead.
-                if (gameObject1 == null)
-                    gameObject1 = GameObject.FindGameObjectWithTag("invisible");
-                gameObject1.SendMessage("stoppedTalking", SendMessageOptions.DontRequireReceiver);
+                if (player == null)
+                    player = GameObject.FindGameObjectWithTag("invisible");
+                player.SendMessage("stoppedTalking", SendMessageOptions.DontRequireReceiver);
                 if (finishedTarget != null)
                     finishedTarget.SendMessage("stoppedTalking", SendMessageOptions.DontRequireReceiver);
                 itemBar.BroadcastMessage("recoverItemBar", SendMessageOptions.DontRequireReceiver);
@@ -245,10 +242,10 @@ public class dialogueManager : MonoBehaviour
             isTalking = false;
             fadeOut = true;
             fadeIn = false;
-            GameObject gameObject2 = GameObject.FindGameObjectWithTag("Player");
-            if (gameObject2 == null)
-                gameObject2 = GameObject.FindGameObjectWithTag("invisible");
-            gameObject2.SendMessage("stoppedTalking", SendMessageOptions.DontRequireReceiver);
+            GameObject player = GameObject.FindGameObjectWithTag("Player");
+            if (player == null)
+                player = GameObject.FindGameObjectWithTag("invisible");
+            player.SendMessage("stoppedTalking", SendMessageOptions.DontRequireReceiver);
             if (finishedTarget != null)
                 finishedTarget.SendMessage("cutShort", SendMessageOptions.DontRequireReceiver);
             itemBar.BroadcastMessage("recoverItemBar", SendMessageOptions.DontRequireReceiver);
@@ -265,10 +262,10 @@ public class dialogueManager : MonoBehaviour
         PlayerPrefs.SetFloat("saveX" + saveNum, PlayerPrefs.GetFloat("playerX" + saveNum));
         PlayerPrefs.SetFloat("saveY" + saveNum, PlayerPrefs.GetFloat("playerY" + saveNum));
         PlayerPrefs.SetInt("saveBlock" + saveNum, PlayerPrefs.GetInt("playerBlock" + saveNum));
-        GameObject gameObject1 = GameObject.Find("GUI");
-        gameObject1.BroadcastMessage("savedGameFade", SendMessageOptions.DontRequireReceiver);
-        GameObject gameObject2 = GameObject.Find("Generators");
-        gameObject2.BroadcastMessage("saveTerrainData", true, SendMessageOptions.DontRequireReceiver);
+        GameObject gui = GameObject.Find("GUI");
+        gui.BroadcastMessage("savedGameFade", SendMessageOptions.DontRequireReceiver);
+        GameObject generators = GameObject.Find("Generators");
+        generators.BroadcastMessage("saveTerrainData", true, SendMessageOptions.DontRequireReceiver);
     }
 
     /// <summary>
@@ -285,19 +282,19 @@ public class dialogueManager : MonoBehaviour
         isTalking = true;
         isTyping = true;
         string str = null;
-        int num = 0;
+        int linesInPage = 0;
         dialogueArray = new UnityScript.Lang.Array();
         int index = 0;
         for (int length = textBlock.Length; index < length; ++index)
         {
-            ++num;
+            ++linesInPage;
             if (str != null)
                 str = str + "\n" + textBlock[index].ToString();
             else
                 str = textBlock[index].ToString();
-            if (num == 6)
+            if (linesInPage == 6)
             {
-                num = 0;
+                linesInPage = 0;
                 dialogueArray.Add(str);
                 str = null;
             }

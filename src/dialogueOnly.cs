@@ -62,19 +62,17 @@ public class dialogueOnly : MonoBehaviour
 	{
 		saveNum = PlayerPrefs.GetInt("saveNum");
 		origX = transform.localScale.x;
-		int num;
-		int num2;
 		// If questId or questStage is 0, the character is never part of an active quest, so only
 		// postDialogue can play.
 		if (isInQuestline)
 		{
 			if (questId != 0 && questStage != 0)
 			{
-				num = PlayerPrefs.GetInt("questNum" + saveNum);
-				num2 = PlayerPrefs.GetInt("questStage" + saveNum);
+				int savedQuest = PlayerPrefs.GetInt("questNum" + saveNum);
+				int savedStage = PlayerPrefs.GetInt("questStage" + saveNum);
 				// A later quest, or this quest strictly past questStage, ends the talk; a save
 				// sitting exactly at this stage still gets the first dialogue and the item.
-				if (num > questId || num == questId && num2 > questStage)
+				if (savedQuest > questId || savedQuest == questId && savedStage > questStage)
 				{
 					itemAfterTalking = null;
 					canTalk = false;
@@ -101,11 +99,8 @@ public class dialogueOnly : MonoBehaviour
 		{
 			if (!mobilePressed)
 			{
-				int num = 0;
-				Touch[] touches = Input.touches;
-				for (int length = touches.Length; num < length; num++)
+				foreach (Touch touch in Input.touches)
 				{
-					Touch touch = touches[num];
 					// Only touches strictly inside the middle third count, e.g. on a
 					// 900-pixel-wide screen x must be between 300 and 600; the outer thirds are
 					// left for other controls.
@@ -137,17 +132,15 @@ public class dialogueOnly : MonoBehaviour
 			// the sprite's starting scale faces right.
 			if (target.transform.position.x < transform.position.x)
 			{
-				float num2 = -origX;
 				Vector3 localScale = transform.localScale;
-				localScale.x = num2;
+				localScale.x = -origX;
 				transform.localScale = localScale;
 			}
 			else
 			{
-				float num3 = origX;
-				Vector3 localScale2 = transform.localScale;
-				localScale2.x = num3;
-				transform.localScale = localScale2;
+				Vector3 localScale = transform.localScale;
+				localScale.x = origX;
+				transform.localScale = localScale;
 			}
 		}
 	}
@@ -193,9 +186,9 @@ public class dialogueOnly : MonoBehaviour
 
 	public virtual void sendFirstDialogue()
 	{
-		GameObject gameObject = GameObject.Find("dialogueBox");
-		gameObject.SendMessage("startDialogue", dialogue, SendMessageOptions.DontRequireReceiver);
-		gameObject.SendMessage("finishedObject", base.gameObject, SendMessageOptions.DontRequireReceiver);
+		GameObject dialogueBox = GameObject.Find("dialogueBox");
+		dialogueBox.SendMessage("startDialogue", dialogue, SendMessageOptions.DontRequireReceiver);
+		dialogueBox.SendMessage("finishedObject", gameObject, SendMessageOptions.DontRequireReceiver);
 		// target is only set in OnTriggerEnter, so these sends need the player to have entered the
 		// trigger first.
 		target.SendMessage("startedTalking", SendMessageOptions.DontRequireReceiver);
@@ -203,9 +196,9 @@ public class dialogueOnly : MonoBehaviour
 
 	public virtual void sendPostDialogue()
 	{
-		GameObject gameObject = GameObject.Find("dialogueBox");
-		gameObject.SendMessage("startDialogue", postDialogue, SendMessageOptions.DontRequireReceiver);
-		gameObject.SendMessage("finishedObject", base.gameObject, SendMessageOptions.DontRequireReceiver);
+		GameObject dialogueBox = GameObject.Find("dialogueBox");
+		dialogueBox.SendMessage("startDialogue", postDialogue, SendMessageOptions.DontRequireReceiver);
+		dialogueBox.SendMessage("finishedObject", gameObject, SendMessageOptions.DontRequireReceiver);
 		target.SendMessage("startedTalking", SendMessageOptions.DontRequireReceiver);
 	}
 

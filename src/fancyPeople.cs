@@ -78,14 +78,14 @@ public class fancyPeople : MonoBehaviour
 		{
 			if (followTarget)
 			{
-				float num = transform.position.x - target.transform.position.x;
-				if (num < 0)
+				float distance = transform.position.x - target.transform.position.x;
+				if (distance < 0)
 				{
-					num *= -1;
+					distance *= -1;
 				}
 				// Follows only while more than distanceFromDeer away and only to the left; when
 				// the target is to the right, it stands still.
-				if (!(num > distanceFromDeer))
+				if (distance <= distanceFromDeer)
 				{
 					xMove = 0f;
 				}
@@ -95,9 +95,8 @@ public class fancyPeople : MonoBehaviour
 				}
 				else
 				{
-					float num2 = -origX;
 					Vector3 localScale = transform.localScale;
-					localScale.x = num2;
+					localScale.x = -origX;
 					transform.localScale = localScale;
 					xMove = -speed;
 				}
@@ -172,9 +171,8 @@ public class fancyPeople : MonoBehaviour
 	{
 		inChurch = true;
 		churchRun = true;
-		float num = origX;
 		Vector3 localScale = transform.localScale;
-		localScale.x = num;
+		localScale.x = origX;
 		transform.localScale = localScale;
 		yield return new WaitForSeconds(runInTime);
 		churchRun = false;

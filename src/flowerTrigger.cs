@@ -30,7 +30,7 @@ public class flowerTrigger : MonoBehaviour
 		{
 			triggerObject.BroadcastMessage("presentFlower", SendMessageOptions.DontRequireReceiver);
 			UnityEngine.Object.Instantiate(takeParticle, transform.position, Quaternion.Euler(0f, 0f, 0f));
-			UnityEngine.Object.Destroy(base.gameObject);
+			UnityEngine.Object.Destroy(gameObject);
 		}
 	}
 }

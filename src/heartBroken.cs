@@ -37,7 +37,7 @@ public class heartBroken : MonoBehaviour
 			}
 			if (!(counter <= heartTextures.Length))
 			{
-				UnityEngine.Object.Destroy(base.gameObject);
+				UnityEngine.Object.Destroy(gameObject);
 			}
 		}
 	}

@@ -57,6 +57,6 @@ public class moveFancyPeople : MonoBehaviour
 		fancyWoman.SendMessage("doRunIn", SendMessageOptions.DontRequireReceiver);
 		fancyWoman.transform.position = spawnPoint.transform.position;
 		// Destroying this trigger ends the coroutine here, after both characters have been sent.
-		UnityEngine.Object.Destroy(base.gameObject);
+		UnityEngine.Object.Destroy(gameObject);
 	}
 }

@@ -65,15 +65,15 @@ public class npcManager : MonoBehaviour
 	{
 		saveNum = PlayerPrefs.GetInt("saveNum");
 		origX = transform.localScale.x;
-		int num = PlayerPrefs.GetInt("questNum" + saveNum);
-		int num2 = PlayerPrefs.GetInt("questStage" + saveNum);
+		int savedQuest = PlayerPrefs.GetInt("questNum" + saveNum);
+		int savedStage = PlayerPrefs.GetInt("questStage" + saveNum);
 		// The quest is finished if this quest has reached completedStage or a later quest has
 		// started. Quest ids are compared by number, so they must go up along the questline.
-		if (num == questId && num2 >= completedStage)
+		if (savedQuest == questId && savedStage >= completedStage)
 		{
 			canTalk = false;
 		}
-		if (num > questId)
+		if (savedQuest > questId)
 		{
 			canTalk = false;
 		}
@@ -81,7 +81,7 @@ public class npcManager : MonoBehaviour
 		// so the reward cannot be given again after the scene reloads; an item held on an open
 		// quest still completes it.
 		state = PlayerPrefs.GetInt(requiredItem + saveNum);
-		if (state == 1 && num == questId && num2 >= completedStage)
+		if (state == 1 && savedQuest == questId && savedStage >= completedStage)
 		{
 			canTalk = false;
 		}
@@ -100,11 +100,8 @@ public class npcManager : MonoBehaviour
 		{
 			if (!mobilePressed)
 			{
-				int num = 0;
-				Touch[] touches = Input.touches;
-				for (int length = touches.Length; num < length; num++)
+				foreach (Touch touch in Input.touches)
 				{
-					Touch touch = touches[num];
 					if (touch.position.x <= Screen.width / 3)
 					{
 						continue;
@@ -129,17 +126,15 @@ public class npcManager : MonoBehaviour
 		{
 			if (target.transform.position.x < transform.position.x)
 			{
-				float num2 = -origX;
 				Vector3 localScale = transform.localScale;
-				localScale.x = num2;
+				localScale.x = -origX;
 				transform.localScale = localScale;
 			}
 			else
 			{
-				float num3 = origX;
-				Vector3 localScale2 = transform.localScale;
-				localScale2.x = num3;
-				transform.localScale = localScale2;
+				Vector3 localScale = transform.localScale;
+				localScale.x = origX;
+				transform.localScale = localScale;
 			}
 		}
 	}
@@ -150,8 +145,8 @@ public class npcManager : MonoBehaviour
 		{
 			// Sent before the canTalk check; the GUI's handler may change the requiredItem value
 			// read a few lines later.
-			GameObject gameObject = GameObject.Find("GUI");
-			gameObject.BroadcastMessage("checkForCommon", requiredItem, SendMessageOptions.DontRequireReceiver);
+			GameObject gui = GameObject.Find("GUI");
+			gui.BroadcastMessage("checkForCommon", requiredItem, SendMessageOptions.DontRequireReceiver);
 		}
 		if (canTalk)
 		{
@@ -184,25 +179,25 @@ public class npcManager : MonoBehaviour
 
 	public virtual void sendFirstDialogue()
 	{
-		GameObject gameObject = GameObject.Find("dialogueBox");
-		gameObject.SendMessage("startDialogue", firstDialogue, SendMessageOptions.DontRequireReceiver);
-		gameObject.SendMessage("finishedObject", base.gameObject, SendMessageOptions.DontRequireReceiver);
+		GameObject dialogueBox = GameObject.Find("dialogueBox");
+		dialogueBox.SendMessage("startDialogue", firstDialogue, SendMessageOptions.DontRequireReceiver);
+		dialogueBox.SendMessage("finishedObject", gameObject, SendMessageOptions.DontRequireReceiver);
 		target.SendMessage("startedTalking", SendMessageOptions.DontRequireReceiver);
 	}
 
 	public virtual void sendCompletedDialogue()
 	{
-		GameObject gameObject = GameObject.Find("dialogueBox");
-		gameObject.SendMessage("startDialogue", completedDialogue, SendMessageOptions.DontRequireReceiver);
-		gameObject.SendMessage("finishedObject", base.gameObject, SendMessageOptions.DontRequireReceiver);
+		GameObject dialogueBox = GameObject.Find("dialogueBox");
+		dialogueBox.SendMessage("startDialogue", completedDialogue, SendMessageOptions.DontRequireReceiver);
+		dialogueBox.SendMessage("finishedObject", gameObject, SendMessageOptions.DontRequireReceiver);
 		target.SendMessage("startedTalking", SendMessageOptions.DontRequireReceiver);
 	}
 
 	public virtual void sendPostDialogue()
 	{
-		GameObject gameObject = GameObject.Find("dialogueBox");
-		gameObject.SendMessage("startDialogue", postDialogue, SendMessageOptions.DontRequireReceiver);
-		gameObject.SendMessage("finishedObject", base.gameObject, SendMessageOptions.DontRequireReceiver);
+		GameObject dialogueBox = GameObject.Find("dialogueBox");
+		dialogueBox.SendMessage("startDialogue", postDialogue, SendMessageOptions.DontRequireReceiver);
+		dialogueBox.SendMessage("finishedObject", gameObject, SendMessageOptions.DontRequireReceiver);
 		target.SendMessage("startedTalking", SendMessageOptions.DontRequireReceiver);
 	}
 
@@ -271,7 +266,7 @@ public class npcManager : MonoBehaviour
 		{
 			UnityEngine.Object.Instantiate(itemParticle, transform.position, Quaternion.Euler(0f, 0f, 0f));
 		}
-		GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(rewardObject, transform.position, Quaternion.Euler(0f, 0f, 0f));
+		UnityEngine.Object.Instantiate(rewardObject, transform.position, Quaternion.Euler(0f, 0f, 0f));
 	}
 
 	public virtual void cutShort()
