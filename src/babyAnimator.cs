@@ -80,34 +80,34 @@ public class babyAnimator : UnityEngine.MonoBehaviour
         float velocity = controller.velocity.x;
         if (velocity < 0)
         {
-            velocity = (velocity * -1);
+            velocity = velocity * -1;
         }
 
-        int jUmP = 0;
+        int jumpFrame = 0;
 
         // A vertical speed of exactly 2 while airborne matches neither the rise branch nor the
         // fall branch, so the texture is left as it is.
-        if ((!controller.isGrounded && controller.velocity.y > 2))
+        if (!controller.isGrounded && controller.velocity.y > 2)
         {
             // Both air counters advance 12 frames per second, regardless of frameRate.
-            jumpCounter = (jumpCounter + (UnityEngine.Time.deltaTime * 12));
+            jumpCounter = jumpCounter + UnityEngine.Time.deltaTime * 12;
             // The first half of the jump array is the rise and the second half is the fall. For
             // example, a length of 6 gives frames 0–2 for rising and 3–5 for falling. An odd
             // length drops the last frame.
-            if (jumpCounter < (curJump.Length / 2))
+            if (jumpCounter < curJump.Length / 2)
             {
-                jUmP = UnityEngine.Mathf.FloorToInt(jumpCounter);
-                this.GetComponent<UnityEngine.Renderer>().material.mainTexture = curJump[jUmP];
+                jumpFrame = UnityEngine.Mathf.FloorToInt(jumpCounter);
+                this.GetComponent<UnityEngine.Renderer>().material.mainTexture = curJump[jumpFrame];
             }
         }
 
-        if ((!controller.isGrounded && controller.velocity.y < 2))
+        if (!controller.isGrounded && controller.velocity.y < 2)
         {
-            fallCounter = (fallCounter + (UnityEngine.Time.deltaTime * 12));
-            if (fallCounter < (curJump.Length / 2))
+            fallCounter = fallCounter + UnityEngine.Time.deltaTime * 12;
+            if (fallCounter < curJump.Length / 2)
             {
-                jUmP = UnityEngine.Mathf.FloorToInt(fallCounter);
-                this.GetComponent<UnityEngine.Renderer>().material.mainTexture = curJump[jUmP + (curJump.Length / 2)];
+                jumpFrame = UnityEngine.Mathf.FloorToInt(fallCounter);
+                this.GetComponent<UnityEngine.Renderer>().material.mainTexture = curJump[jumpFrame + curJump.Length / 2];
             }
         }
 
@@ -115,15 +115,15 @@ public class babyAnimator : UnityEngine.MonoBehaviour
         {
             if (velocity == 0)
             {
-                idleCounter = (idleCounter + UnityEngine.Time.deltaTime);
+                idleCounter = idleCounter + UnityEngine.Time.deltaTime;
                 // Idle shows frame 0 for the first 2 s standing still, then frame 1. The idle
                 // array needs at least 2 entries.
-                if ((controller.isGrounded && !(idleCounter >= 2.0f) && (this.GetComponent<UnityEngine.Renderer>().material.mainTexture != curIdle[0])))
+                if (controller.isGrounded && idleCounter < 2.0f && this.GetComponent<UnityEngine.Renderer>().material.mainTexture != curIdle[0])
                 {
                     this.GetComponent<UnityEngine.Renderer>().material.mainTexture = curIdle[0];
                 }
 
-                if ((controller.isGrounded && !(idleCounter <= 2.0f) && (this.GetComponent<UnityEngine.Renderer>().material.mainTexture != curIdle[1])))
+                if (controller.isGrounded && idleCounter > 2.0f && this.GetComponent<UnityEngine.Renderer>().material.mainTexture != curIdle[1])
                 {
                     this.GetComponent<UnityEngine.Renderer>().material.mainTexture = curIdle[1];
                 }
@@ -134,25 +134,25 @@ public class babyAnimator : UnityEngine.MonoBehaviour
             }
 
             // Landing resets both air counters, so the next jump starts from its first frame.
-            if ((controller.isGrounded))
+            if (controller.isGrounded)
             {
                 jumpCounter = 0;
                 fallCounter = 0;
                 iJump = 0;
-                if ((!(velocity >= 6)))
+                if (velocity < 6)
                 {
                     // The walk counter advances in proportion to speed. At speed 3 and frameRate
                     // 12 it gains 6 per second.
-                    counter = (counter + ((UnityEngine.Time.deltaTime * velocity) * (frameRate / 6)));
+                    counter = counter + UnityEngine.Time.deltaTime * velocity * (frameRate / 6);
                     // Frame i is shown only once the counter has passed i, then i moves on. Both
                     // wrap to 0 once the counter exceeds the array length.
-                    if ((!(counter >= curWalk.Length) && !(counter <= i) && (this.GetComponent<UnityEngine.Renderer>().material.mainTexture != curWalk[i])))
+                    if (counter < curWalk.Length && counter > i && this.GetComponent<UnityEngine.Renderer>().material.mainTexture != curWalk[i])
                     {
                         this.GetComponent<UnityEngine.Renderer>().material.mainTexture = curWalk[i];
                         i++;
                     }
 
-                    if ((!(counter <= curWalk.Length)))
+                    if (counter > curWalk.Length)
                     {
                         counter = 0;
                         i = 0;
@@ -162,25 +162,25 @@ public class babyAnimator : UnityEngine.MonoBehaviour
                 // At exactly 6 neither the walk branch nor the run branch runs. The run branch
                 // shares counter and i with walk, so changing gait can start partway through the
                 // cycle.
-                if ((!(velocity <= 6)))
+                if (velocity > 6)
                 {
                     // Only stage 0 scales run speed by frameRate; later stages use a fixed 1.5.
                     if (babyType == 0)
                     {
-                        counter = (counter + ((UnityEngine.Time.deltaTime * velocity) * (frameRate / 6)));
+                        counter = counter + UnityEngine.Time.deltaTime * velocity * (frameRate / 6);
                     }
                     else
                     {
-                        counter = (counter + ((UnityEngine.Time.deltaTime * velocity) * 1.5f));
+                        counter = counter + UnityEngine.Time.deltaTime * velocity * 1.5f;
                     }
 
-                    if ((!(counter >= curRun.Length) && !(counter <= i) && (this.GetComponent<UnityEngine.Renderer>().material.mainTexture != curRun[i])))
+                    if (counter < curRun.Length && counter > i && this.GetComponent<UnityEngine.Renderer>().material.mainTexture != curRun[i])
                     {
                         this.GetComponent<UnityEngine.Renderer>().material.mainTexture = curRun[i];
                         i++;
                     }
 
-                    if ((!(counter <= curRun.Length)))
+                    if (counter > curRun.Length)
                     {
                         counter = 0;
                         i = 0;
@@ -293,9 +293,5 @@ public class babyAnimator : UnityEngine.MonoBehaviour
         yield return new UnityEngine.WaitForSeconds(0.33f);
         UnityEngine.GameObject growRay3 = (UnityEngine.GameObject)UnityEngine.Object.Instantiate(growParticle, this.transform.position, UnityEngine.Quaternion.Euler(-90, 0, 0));
         growRay3.transform.parent = this.transform;
-    }
-
-    public virtual void Main()
-    {
     }
 }

@@ -13,6 +13,4 @@ public class spawnDeer : MonoBehaviour {
 		// missing receivers are ignored.
 		deerPrefab.BroadcastMessage ("goLeft", SendMessageOptions.DontRequireReceiver);
 	}
-
-    public void Main() {}
 }

@@ -14,6 +14,4 @@ public class tameAnimal : MonoBehaviour {
 	public void OnTriggerEnter (Collider other) {
 		other.BroadcastMessage ("gotTamed", SendMessageOptions.DontRequireReceiver);
 	}
-
-    public void Main() {}
 }

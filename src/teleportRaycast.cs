@@ -78,8 +78,4 @@ public class teleportRaycast : UnityEngine.MonoBehaviour
     {
         this.StartCoroutine_Auto(this.teleport());
     }
-
-    public virtual void Main()
-    {
-    }
 }
