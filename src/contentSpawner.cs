@@ -42,7 +42,7 @@ public class contentSpawner : MonoBehaviour
 				float randFoodRange = Random.Range (0, 100.0f);
 				// Range 0 to 100 with a strict less-than test: foodChance 25 spawns about one time
 				// in four, 0 never, 100 or more always.
-				if (!(randFoodRange >= foodChance)) // food is only spawned foodChance percent of the time
+				if (randFoodRange < foodChance) // food is only spawned foodChance percent of the time
 				{
 					int randFood = Random.Range (0, food.Length);
 					GameObject foodPrefab = null;
@@ -78,7 +78,7 @@ public class contentSpawner : MonoBehaviour
 			if (canCheck && children[i] != null && children[i].name == "Food2" && children[i].transform.parent == transform && food2.Length != 0)
 			{
 				float randFoodRange = Random.Range (0, 100.0f);
-				if (!(randFoodRange >= food2Chance))
+				if (randFoodRange < food2Chance)
 				{
 					int randFood = Random.Range (0, food2.Length);
 					GameObject foodPrefab = null;
@@ -108,7 +108,7 @@ public class contentSpawner : MonoBehaviour
 			if (canCheck && children[i] != null && children[i].name == "Enemy" && children[i].transform.parent == transform && enemies.Length != 0)
 			{
 				float randEnemyRange = Random.Range (0, 100.0f);
-				if (!(randEnemyRange >= enemyChance))
+				if (randEnemyRange < enemyChance)
 				{
 					int randEnemy = Random.Range (0 , enemies.Length);
 					GameObject enemyPrefab = null;
@@ -137,7 +137,7 @@ public class contentSpawner : MonoBehaviour
 			if (canCheck && children[i] != null && children[i].name == "Enemy2" && children[i].transform.parent == transform && enemies2.Length != 0)
 			{
 				float randEnemyRange = Random.Range (0, 100.0f);
-				if (!(randEnemyRange >= enemy2Chance))
+				if (randEnemyRange < enemy2Chance)
 				{
 					int randEnemy = Random.Range (0 , enemies2.Length);
 					GameObject enemyPrefab = null;
@@ -166,7 +166,7 @@ public class contentSpawner : MonoBehaviour
 			if (canCheck && children[i] != null && children[i].name == "LootContainer" && children[i].transform.parent == transform && lootContainers.Length != 0)
 			{
 				float randContainerRange = Random.Range (0, 100.0f);
-				if (!(randContainerRange >= containerChance))
+				if (randContainerRange < containerChance)
 				{
 					int randContainer = Random.Range (0 , lootContainers.Length);
 					GameObject containerPrefab = null;

@@ -51,7 +51,7 @@ public class fancyAnimator : MonoBehaviour
 				// i counts the frames already shown; a frame advances only once counter passes i.
 				// At 12 fps and 60 Hz, counter gains 0.2 per frame, so a new texture shows about
 				// every fifth frame.
-				if (!(counter >= runTextures.Length) && !(counter <= i))
+				if (counter < runTextures.Length && counter > i)
 				{
 					GetComponent<Renderer>().material.mainTexture = runTextures[i];
 					i++;
@@ -68,7 +68,7 @@ public class fancyAnimator : MonoBehaviour
 			if (xVel == 0f && controller.isGrounded)
 			{
 				counter += Time.deltaTime * frameRate / 2f;
-				if (!(counter >= idleTextures.Length) && !(counter <= i))
+				if (counter < idleTextures.Length && counter > i)
 				{
 					GetComponent<Renderer>().material.mainTexture = idleTextures[i];
 					i++;

@@ -30,12 +30,12 @@ public class heartBroken : MonoBehaviour
 			// Plays the break frames at 10 per second, then destroys the heart once counter passes
 			// the frame count; with 5 textures that is after about half a second.
 			counter += Time.deltaTime * 10;
-			if (!(counter >= heartTextures.Length) && !(counter <= i))
+			if (counter < heartTextures.Length && counter > i)
 			{
 				GetComponent<Renderer>().material.mainTexture = heartTextures[i];
 				i++;
 			}
-			if (!(counter <= heartTextures.Length))
+			if (counter > heartTextures.Length)
 			{
 				UnityEngine.Object.Destroy(gameObject);
 			}

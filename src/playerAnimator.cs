@@ -242,7 +242,7 @@ public class playerAnimator: UnityEngine.MonoBehaviour
 			// are skipped.
 			if (onRamp == false)
 			{
-					int a = 0;
+					int jumpFrame = 0;
 					// The first half of curJump holds rising frames and the second half holds
 					// falling frames. With 8 frames, rising uses 0 to 3 and falling uses 4 to 7,
 					// each at 12 frames per second. A vel.y of exactly 2 matches neither branch.
@@ -254,8 +254,8 @@ public class playerAnimator: UnityEngine.MonoBehaviour
 						// stays on screen.
 						if (jumpCounter < curJump.Length / 2)
 						{
-							a = UnityEngine.Mathf.FloorToInt(jumpCounter);
-							this.GetComponent<UnityEngine.Renderer>().material.mainTexture = curJump[a];
+							jumpFrame = UnityEngine.Mathf.FloorToInt(jumpCounter);
+							this.GetComponent<UnityEngine.Renderer>().material.mainTexture = curJump[jumpFrame];
 						}
 					}
 	
@@ -265,9 +265,9 @@ public class playerAnimator: UnityEngine.MonoBehaviour
 						fallCounter = fallCounter + (UnityEngine.Time.deltaTime * 12);
 						if (fallCounter < curJump.Length / 2)
 						{
-							a = UnityEngine.Mathf.FloorToInt(fallCounter);
+							jumpFrame = UnityEngine.Mathf.FloorToInt(fallCounter);
 							// The offset by Length / 2 selects the falling half of the sheet.
-							this.GetComponent<UnityEngine.Renderer>().material.mainTexture = curJump[a + (curJump.Length / 2)];
+							this.GetComponent<UnityEngine.Renderer>().material.mainTexture = curJump[jumpFrame + curJump.Length / 2];
 						}
 					}
 			}
@@ -442,9 +442,9 @@ public class playerAnimator: UnityEngine.MonoBehaviour
 	/// </summary>
 	public virtual void checkKarmaState()
 	{
-		float numad = UnityEngine.PlayerPrefs.GetFloat("darkKarma" + saveNum);
-		float numlk = UnityEngine.PlayerPrefs.GetFloat("lightKarma" + saveNum);
-		float dif = numad - numlk;
+		float darkKarma = UnityEngine.PlayerPrefs.GetFloat("darkKarma" + saveNum);
+		float lightKarma = UnityEngine.PlayerPrefs.GetFloat("lightKarma" + saveNum);
+		float dif = darkKarma - lightKarma;
 
 		if (dif > 0)
 		{
@@ -481,9 +481,9 @@ public class playerAnimator: UnityEngine.MonoBehaviour
 				dif = -dif;
 				// Halo alpha rises from 0 past a 25 point light surplus. Light 75 above dark gives
 				// an alpha of 0.5, and 125 above gives 1.
-				float j = (dif - 25) / 100 * 1;
+				float haloAlpha = (dif - 25) / 100;
 				UnityEngine.Color haloColor = this.halo.GetComponent<UnityEngine.Renderer>().material.color;
-				haloColor.a = j;
+				haloColor.a = haloAlpha;
 				this.halo.GetComponent<UnityEngine.Renderer>().material.color = haloColor;
 			}
 			else
@@ -719,7 +719,7 @@ public class playerAnimator: UnityEngine.MonoBehaviour
 	public virtual void OnTriggerEnter(UnityEngine.Collider other)
 	{
 		// Layer 4 is Unity's built-in Water layer. Layer 14 is used here for sand.
-		if (other.GetComponent<UnityEngine.Collider>().gameObject.layer == 4)
+		if (other.gameObject.layer == 4)
 		{
 			canSplash = true;
 
@@ -730,7 +730,7 @@ public class playerAnimator: UnityEngine.MonoBehaviour
 			doSplashSound();
 		}
 
-		if (other.GetComponent<UnityEngine.Collider>().gameObject.layer == 14)
+		if (other.gameObject.layer == 14)
 		{
 			canSandSplash = true;
 
@@ -748,7 +748,7 @@ public class playerAnimator: UnityEngine.MonoBehaviour
 
 	public virtual void OnTriggerExit(UnityEngine.Collider other)
 	{
-		if (other.GetComponent<UnityEngine.Collider>().gameObject.layer == 4)
+		if (other.gameObject.layer == 4)
 		{
 			// The exit burst is emitted from y -1, then the emitter returns to -0.6, the height
 			// used while wading.
@@ -766,7 +766,7 @@ public class playerAnimator: UnityEngine.MonoBehaviour
 			canSplash = false;
 		}
 
-		if (other.GetComponent<UnityEngine.Collider>().gameObject.layer == 14)
+		if (other.gameObject.layer == 14)
 		{
 			UnityEngine.Vector3 sandPos = sandSplash.transform.localPosition;
 			sandPos.y = -1;
