@@ -45,7 +45,7 @@ public class babyDeer : MonoBehaviour
 	/// Divisor for every speed and jump value: 1 on land, 3.5 in water, so water motion is 3.5
 	/// times slower.
 	/// </summary>
-	private float underwaterHeight = 1f;
+	private float speedDivisor = 1f;
 	private bool inWater;
 	private float waterJumpCounter;
 	private int idleCount;
@@ -62,20 +62,20 @@ public class babyDeer : MonoBehaviour
 			PlayerPrefs.SetInt("babyDeerCount" + saveNum, PlayerPrefs.GetInt("babyDeerCount" + saveNum) + 1);
 			if(PlayerPrefs.GetInt("babyDeerCount" + saveNum) >= 5)
 			{
-				GameObject checkAch = GameObject.Find("achievementManager");
-				if(checkAch != null)
-					checkAch.SendMessage("completedAchievement", "familyMan");
+				GameObject achievementManager = GameObject.Find("achievementManager");
+				if(achievementManager != null)
+					achievementManager.SendMessage("completedAchievement", "familyMan");
 				PlayerPrefs.SetInt("familyMan", 1);
 			}
 		}
 		
 		transform.name = "babyDeer";
-		foreach (GameObject touchdown in GameObject.FindGameObjectsWithTag("Friendly"))
+		foreach (GameObject friendly in GameObject.FindGameObjectsWithTag("Friendly"))
 		{
 			// Keeps friendly objects from blocking each other; the check on this object's own
 			// collider prevents a null argument.
-			if(transform.GetComponent<Collider>() != null && touchdown.transform != transform)
-				Physics.IgnoreCollision(touchdown.GetComponent<Collider>(), GetComponent<Collider>());
+			if(transform.GetComponent<Collider>() != null && friendly.transform != transform)
+				Physics.IgnoreCollision(friendly.GetComponent<Collider>(), GetComponent<Collider>());
 		}
 		target = GameObject.FindGameObjectWithTag("Player");
 		if(target != null)
@@ -95,7 +95,6 @@ public class babyDeer : MonoBehaviour
 	}
     void Update()
     {
-		bool isPlayerAirborn = true;
     	if(playerHere)
 	    {
 	    	// canDown makes a held stick tilt toggle sitting only once; it re-arms only when all
@@ -202,7 +201,7 @@ public class babyDeer : MonoBehaviour
 						idleCount = 0;
 						dir = false;
 						oldVel = controller.velocity;
-						vel = new Vector3( (-4/underwaterHeight), vel.y , 0);
+						vel = new Vector3( (-4/speedDivisor), vel.y , 0);
 						goTime = 0;
 					}
 					if(randMove == 1)
@@ -210,7 +209,7 @@ public class babyDeer : MonoBehaviour
 						idleCount = 0;
 						dir = true;
 						oldVel = controller.velocity;
-						vel = new Vector3( (4/underwaterHeight), vel.y , 0);
+						vel = new Vector3( (4/speedDivisor), vel.y , 0);
 						goTime = 0;
 					}
 					if(randMove >= 2)
@@ -218,7 +217,7 @@ public class babyDeer : MonoBehaviour
 						idleCount++;
 						patrolCounter = Random.Range(1.5f, 4f);
 						oldVel = controller.velocity;
-						vel = new Vector3( (0/underwaterHeight), vel.y , 0);
+						vel = new Vector3( (0/speedDivisor), vel.y , 0);
 						goTime = 0;
 						if(idleCount == 2)
 							BroadcastMessage("doIdle", SendMessageOptions.DontRequireReceiver);
@@ -233,7 +232,7 @@ public class babyDeer : MonoBehaviour
 				isAggro = true;
 				// dir was set to true just above, so this comparison is always true: dir ends
 				// false when the player is to the right, otherwise true.
-				if(target.transform.position.x > transform.position.x && dir == isPlayerAirborn)
+				if(target.transform.position.x > transform.position.x && dir == true)
 				{
 					dir = false;
 				}
@@ -281,14 +280,14 @@ public class babyDeer : MonoBehaviour
 		    	{
 		    		dir = false;
 					oldVel = controller.velocity;
-					vel = new Vector3( (-runSpeed/underwaterHeight), vel.y , 0);
+					vel = new Vector3( (-runSpeed/speedDivisor), vel.y , 0);
 					goTime = 0;
 				}
 		    	if(target.transform.position.x > transform.position.x && dir == false && isClose == false)
 		    	{
 		    		dir = true;
 					oldVel = controller.velocity;
-					vel = new Vector3( (runSpeed/underwaterHeight), vel.y , 0);
+					vel = new Vector3( (runSpeed/speedDivisor), vel.y , 0);
 					goTime = 0;
 				}
 				
@@ -362,7 +361,7 @@ public class babyDeer : MonoBehaviour
 			   		{
 				   		if(controller.isGrounded && jumpCounter <= 0)
 					    {
-						    vel.y = jumpHeight/underwaterHeight;
+						    vel.y = jumpHeight/speedDivisor;
 						    jumpCounter = 1.5f;
 				    	}
 				    }
@@ -370,7 +369,7 @@ public class babyDeer : MonoBehaviour
 			   		{
 				   		if(controller.isGrounded && jumpCounter <= 0)
 					    {
-						    vel.y = jumpHeight/underwaterHeight;
+						    vel.y = jumpHeight/speedDivisor;
 						    jumpCounter = 1.5f;
 				    	}
 				    }
@@ -381,7 +380,7 @@ public class babyDeer : MonoBehaviour
 			   		{
 				   		if(controller.isGrounded && jumpCounter <= 0)
 					    {
-						    vel.y = jumpHeight/underwaterHeight;
+						    vel.y = jumpHeight/speedDivisor;
 						    jumpCounter = 1.5f;
 				    	}
 				    }
@@ -389,7 +388,7 @@ public class babyDeer : MonoBehaviour
 			   		{
 				   		if(controller.isGrounded && jumpCounter <= 0)
 					    {
-						    vel.y = jumpHeight/underwaterHeight;
+						    vel.y = jumpHeight/speedDivisor;
 						    jumpCounter = 1.5f;
 				    	}
 				    }
@@ -404,7 +403,7 @@ public class babyDeer : MonoBehaviour
 			   		{
 				   		if(controller.isGrounded && jumpCounter <= 0)
 					    {
-						    vel.y = jumpHeight/underwaterHeight;
+						    vel.y = jumpHeight/speedDivisor;
 						    jumpCounter = 1.5f;
 				    	}
 				    }
@@ -412,7 +411,7 @@ public class babyDeer : MonoBehaviour
 			   		{
 				   		if(controller.isGrounded && jumpCounter <= 0)
 					    {
-						    vel.y = jumpHeight/underwaterHeight;
+						    vel.y = jumpHeight/speedDivisor;
 						    jumpCounter = 1.5f;
 				    	}
 				    }
@@ -421,7 +420,7 @@ public class babyDeer : MonoBehaviour
 			   		{
 				   		if(controller.isGrounded && jumpCounter <= 0)
 					    {
-						    vel.y = jumpHeight/underwaterHeight;
+						    vel.y = jumpHeight/speedDivisor;
 						    jumpCounter = 1.5f;
 				    	}
 				    }
@@ -429,7 +428,7 @@ public class babyDeer : MonoBehaviour
 			   		{
 				   		if(controller.isGrounded && jumpCounter <= 0)
 					    {
-						    vel.y = jumpHeight/underwaterHeight;
+						    vel.y = jumpHeight/speedDivisor;
 						    jumpCounter = 1.5f;
 				    	}
 				    }
@@ -440,13 +439,13 @@ public class babyDeer : MonoBehaviour
 		    if(inWater)
 		    {
 		    	waterJumpCounter += Time.deltaTime;
-		    	// While in water, pushes upward every 0.2 s. Dividing by half of underwaterHeight
+		    	// While in water, pushes upward every 0.2 s. Dividing by half of speedDivisor
 		    	// makes this stronger than a normal swim jump.
 		    	if(waterJumpCounter > 0.2f)
 		    	{
 		    		BroadcastMessage("resetJump", SendMessageOptions.DontRequireReceiver);
 		    		waterJumpCounter = 0;
-				    vel.y = jumpHeight/(underwaterHeight/2);
+				    vel.y = jumpHeight/(speedDivisor/2);
 			   	}
 		    }
 	    
@@ -456,7 +455,7 @@ public class babyDeer : MonoBehaviour
 			    // a jump, so the deer leaps gaps instead of falling in.
 			    if(groundCounter < 0.15f && rayDown.distance > 5)
 			    {
-				    vel.y = jumpHeight/underwaterHeight;
+				    vel.y = jumpHeight/speedDivisor;
 			    }
 		    }
 		}
@@ -465,7 +464,7 @@ public class babyDeer : MonoBehaviour
 	    {
 		    // Gravity is 50 units/s² on land and divided by 3.5 in water, where falling is also
 		    // capped at 4.
-		    vel.y -= ((gravity * 50) * Time.deltaTime)/underwaterHeight;
+		    vel.y -= ((gravity * 50) * Time.deltaTime)/speedDivisor;
 		    groundCounter += Time.deltaTime;
 		    if(inWater)
 		    {
@@ -538,12 +537,12 @@ public class babyDeer : MonoBehaviour
     	if(dir == false)
     	{
 			oldVel = controller.velocity;
-			vel = new Vector3( (-runSpeed/underwaterHeight), vel.y , 0);
+			vel = new Vector3( (-runSpeed/speedDivisor), vel.y , 0);
 		}
     	if(dir == true)
     	{
 			oldVel = controller.velocity;
-			vel = new Vector3( (runSpeed/underwaterHeight), vel.y , 0);
+			vel = new Vector3( (runSpeed/speedDivisor), vel.y , 0);
 		}
     	
     }
@@ -586,7 +585,7 @@ public class babyDeer : MonoBehaviour
 		{
 			splash.GetComponent<ParticleSystem>().Play();
 			inWater = true;
-			underwaterHeight = 3.5f;
+			speedDivisor = 3.5f;
 			// Cuts vertical speed to one eighth when entering water so the deer does not plunge
 			// deep.
 			vel.y = vel.y * 0.125f;
@@ -601,7 +600,7 @@ public class babyDeer : MonoBehaviour
 		{
 			splash.GetComponent<ParticleSystem>().Play();
 			inWater = false;
-			underwaterHeight = 1;
+			speedDivisor = 1;
 			checkWaterSpeed();
 		}
 	}
