@@ -8,10 +8,6 @@ public class flowerTrigger : MonoBehaviour
 
 	public GameObject takeParticle;
 
-	public flowerTrigger()
-	{
-	}
-
 	public virtual void Start()
 	{
 	}

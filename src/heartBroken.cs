@@ -13,10 +13,6 @@ public class heartBroken : MonoBehaviour
 
 	private int i;
 
-	public heartBroken()
-	{
-	}
-
 	public virtual void Start()
 	{
 		// Hidden until activateHeart shows it one second after the flower is presented.

@@ -12,10 +12,6 @@ public class messageSender : MonoBehaviour
 
 	public string message;
 
-	public messageSender()
-	{
-	}
-
 	public virtual void sendTheMessage()
 	{
 		targetObject.BroadcastMessage(message, SendMessageOptions.DontRequireReceiver);

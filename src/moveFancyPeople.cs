@@ -21,10 +21,6 @@ public class moveFancyPeople : MonoBehaviour
 
 	private int saveNum;
 
-	public moveFancyPeople()
-	{
-	}
-
 	public virtual void Start()
 	{
 		saveNum = PlayerPrefs.GetInt("saveNum");

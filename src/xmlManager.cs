@@ -252,8 +252,6 @@ public class xmlManager : MonoBehaviour
 	}
 	
 	public virtual void getLastEndPosition (){
-		var testNum = 0;
-		var stillCheck = false;
 		var blockContent = terrainContent;
 		string lastEndPosition = null;
 		var getNum = blockContent.IndexOf("<lastEndPosition>");
