@@ -50,8 +50,7 @@ public class deerAnimator : MonoBehaviour
 	    	checkGrounded = controller.isGrounded;
 	    }
 	
-    	float x;
-    	x = vel.x;
+    	float x = vel.x;
     	if(x < 0)
     		x *= -1;
     	

@@ -313,14 +313,8 @@ public class dialogueManager : MonoBehaviour
 
     public virtual IEnumerator typeText(string txt)
     {
-        char[] charArray;
-        char letter;
-        charArray = txt.ToCharArray();
-        int index = 0;
-        int length1 = charArray.Length;
-        while (index < length1)
+        foreach (char letter in txt)
         {
-            letter = charArray[index];
             dialogueText.text += letter;
             // The clip is restarted on each letter so every character gives a fresh sound.
             if (GetComponent<AudioSource>().time != 0.0f)
@@ -328,7 +322,6 @@ public class dialogueManager : MonoBehaviour
             GetComponent<AudioSource>().Play();
             isTyping = true;
             yield return new WaitForSeconds(0.05f);
-            ++index;
         }
         isTyping = false;
         GetComponent<AudioSource>().Stop();
