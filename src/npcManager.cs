@@ -77,14 +77,10 @@ public class npcManager : MonoBehaviour
 		{
 			canTalk = false;
 		}
-		// A stored value of 1 for requiredItem disables talking only once this quest is finished,
-		// so the reward cannot be given again after the scene reloads; an item held on an open
-		// quest still completes it.
+		// A stored value of 1 for requiredItem does not disable talking by itself: the checks above
+		// already stop a finished quest from giving its reward again after the scene reloads, and
+		// an item held on an open quest still completes it.
 		state = PlayerPrefs.GetInt(requiredItem + saveNum);
-		if (state == 1 && savedQuest == questId && savedStage >= completedStage)
-		{
-			canTalk = false;
-		}
 	}
 
 	public virtual void Update()
